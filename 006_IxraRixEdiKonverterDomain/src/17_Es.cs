@@ -1,0 +1,1 @@
+namespace IxraRix.EdiKonverter.Domain;

@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+using System.Text.Json;
+using IxraRix.EdiKonverter.Domain;
+
+namespace IxraRix.EdiKonverter.Domain;

@@ -1,0 +1,3 @@
+using System.Runtime.CompilerServices;
+
+namespace IxraRix.EdiKonverter.Domain;
