@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace IxraRix.EdiKonverter.Dsl;
 
-/// <summary>Definition file split into its sections (<c>[NAME]</c>).</summary>
+/// <summary>Definition file split into its sections (<c>::NAME-CONF</c>).</summary>
 public class DslScript
 {
     /// <summary>
-    /// Section names are compared case-insensitively, so "[global]" and "[GLOBAL]" are the same
-    /// section.
+    /// Section names are compared case-insensitively, so "::global-CONF" and "::GLOBAL-CONF" are the
+    /// same section.
     /// </summary>
     public Dictionary<string, DslSection> Sections { get; } =
         new(StringComparer.OrdinalIgnoreCase);

@@ -17,11 +17,11 @@ public static class FieldSpecParser
 
     private static readonly Dictionary<string, FieldAttribute> Attributes = new( StringComparer.OrdinalIgnoreCase )
     {
-        [ "F" ]          = FieldAttribute.FIELD,
-        [ "TRIM" ]       = FieldAttribute.TRIM,
-        [ "TRIM-END" ]   = FieldAttribute.TRIM_END,
-        [ "LEFT" ]       = FieldAttribute.LEFT,
-        [ "IF-CHANGED" ] = FieldAttribute.IF_CHANGED
+        [ "F" ]          = FieldAttribute.Fixed,
+        [ "TRIM" ]       = FieldAttribute.Variable,
+        [ "TRIM-END" ]   = FieldAttribute.TrailingTruncation,
+        [ "LEFT" ]       = FieldAttribute.LeftAligned,
+        [ "IF-CHANGED" ] = FieldAttribute.OnlyIfFilled
     };
 
     /// <summary>True if the line starts with the word <c>FIELD.</c> (which is case-insensitive).</summary>
@@ -48,8 +48,8 @@ public static class FieldSpecParser
         if ( teile.Length < 3 || teile.Length > 4 )
             throw new DslSyntaxException( string.Format( Texte.F_Ungueltig, line.Trim() ) );
 
-        FieldAttribute attribut = FieldAttribute.FIELD;
-        // Without a fourth part the attribute stays FIELD.
+        FieldAttribute attribut = FieldAttribute.Fixed;
+        // Without a fourth part the attribute stays Fixed.
         if ( teile.Length == 4 && !Attributes.TryGetValue( teile[ 3 ], out attribut ) )
             throw new DslSyntaxException( string.Format( Texte.F_Attribut, teile[ 3 ], line.Trim() ) );
 

@@ -44,9 +44,9 @@ public class GlobalInterpreter
                             case "VALIDATE":
                                 switch( value.Trim().ToUpperInvariant() )
                                 {
-                                    case "OFF" or "NO"    : settings.Validate = Verzeichnispruefungsart.OFF; break;
-                                    case "ON"  or "YES"   : settings.Validate = Verzeichnispruefungsart.ON;  break;
-                                    case "STRICT"         : settings.Validate = Verzeichnispruefungsart.STRICT; break;
+                                    case "OFF" or "NO"    : settings.Validate = Verzeichnispruefungsart.Aus; break;
+                                    case "ON"  or "YES"   : settings.Validate = Verzeichnispruefungsart.Melden; break;
+                                    case "STRICT"         : settings.Validate = Verzeichnispruefungsart.Streng; break;
                                     // An unknown value is reported and leaves Validate unchanged.
                                     default               : diagnostics?.Add( string.Format( Texte.G_Validate, value.Trim() ) ); break;
                                 }

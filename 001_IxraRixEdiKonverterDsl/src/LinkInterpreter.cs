@@ -4,7 +4,7 @@ using IxraRix.EdiKonverter.Domain;
 namespace IxraRix.EdiKonverter.Dsl;
 
 /// <summary>
-/// Der DSL-Interpreter für den Abschnitt <c>LINKS</c> einer Definition: er
+/// Der DSL-Interpreter für den Abschnitt <c>LINK</c> einer Definition: er
 /// liest die SQL-Verbindung und das zugehörige Kennwort.
 /// </summary>
 public class LinkInterpreter

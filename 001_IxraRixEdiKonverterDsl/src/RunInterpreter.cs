@@ -356,7 +356,7 @@ public class RunInterpreter
         return m is { Success: true } && int.Parse(m.Groups["start"].Value) >= 1;
     }
 
-    // FORMAT-DATE(WERT; AUSGABE) bzw. FORMAT-DATE(WERT; EINGABE; AUSGABE)
+    // FORMAT-DATE(WERT, "AUSGABE") bzw. FORMAT-DATE(WERT, "EINGABE", "AUSGABE")
     private static bool IstGueltigesDatumsformat(string ausdruck)
     {
         var m = Datumsformat.Aufruf.Match(ausdruck);

@@ -22,7 +22,7 @@ public class SourceInterpreter
     public SourceDefinition Interpret(DslSection section, GlobalSettings global, Diagnosen? diagnostics = null)
     {
         SourceDefinition source = new SourceDefinition();
-        // CSV, TEXT and EDIFACT all become Datenformat.Zeilen, so this flag is the only place
+        // CSV, TEXT and EDIFACT all become Datenformat.Getrennt, so this flag is the only place
         // EDIFACT is remembered for filling its delimiters afterwards.
         bool edifact = false;
 
@@ -101,7 +101,7 @@ public class SourceInterpreter
                         case "CSV":
                         case "TEXT":
                         case "EDIFACT":
-                            source.Format = Datenformat.Zeilen;
+                            source.Format = Datenformat.Getrennt;
                             if (wert.Trim().ToUpperInvariant() == "EDIFACT") { edifact = true; }
                             break;
                         default:
@@ -224,7 +224,7 @@ public class SourceInterpreter
     /// <summary>Baum und Zeilen sind verschiedene Arten, eine Datei aufzubauen, und die Schalter der anderen melden laut.</summary>
     private static void PruefeBaumformat(SourceDefinition source, Diagnosen? diagnostics)
     {
-        if (source.Format == Datenformat.Zeilen)
+        if (source.Format == Datenformat.Getrennt)
         {
             if (source.RecordPath.Length > 0)
             {
@@ -232,7 +232,7 @@ public class SourceInterpreter
             }
             return;
         }
-        // Every format that is not Zeilen or Json is named XML.
+        // Every format that is not Getrennt or Json is named XML.
         string name = source.Format == Datenformat.Json ? "JSON" : "XML";
         if (source.FixedLength)
         {

@@ -31,7 +31,7 @@ public class TargetInterpreter
     public TargetDefinition Interpret(DslSection section, GlobalSettings global, Diagnosen? diagnostics = null)
     {
         // Without a FORMAT line the target is flat text.
-        TargetDefinition target = new() { Format = Datenformat.Csv };
+        TargetDefinition target = new() { Format = Datenformat.Getrennt };
         RecordDefinition? current = null;
         Dictionary<string, string> kurzwege = new(StringComparer.OrdinalIgnoreCase);
         Stack<string> knoten = [];
@@ -232,7 +232,7 @@ public class TargetInterpreter
                     case "CSV":
                     case "TEXT":
                     case "EDIFACT":
-                        target.Format = Datenformat.Csv;
+                        target.Format = Datenformat.Getrennt;
                         break;
                     default:
                         diagnostics?.Add(string.Format(Texte.T_Format, wert));
@@ -449,7 +449,7 @@ public class TargetInterpreter
 
         // Flat text has no tree, so every arrow is reported. The JSON/XML checks below are
         // skipped.
-        if (target.Format == Datenformat.Csv)
+        if (target.Format == Datenformat.Getrennt)
         {
             foreach (RecordDefinition record in target.Records.Where(r => r.Zielweg.Length > 0))
                 diagnostics?.Add(string.Format(Texte.T_SatzPfeilOhneBaum, record.Name));

@@ -93,8 +93,9 @@ public static class Zuweisungsformen
         // This snapshot is taken once. Findings added below do not suppress later assignments on
         // the same line.
         HashSet<int> gezeigt = definition.Diagnostics.Select(d => d.Zeile).ToHashSet();
-        // Path expressions are accepted only when the source format is not EDIFACT.
-        bool baum = definition.Source.Format != Format.EDIFACT;
+        // Path expressions are accepted only when the source is not EDIFACT, which alone has a
+        // group delimiter.
+        bool baum = definition.Source.GroupDelimiter.Length == 0;
         foreach ((string sektion, RunDefinition gestarteter) in Laufnamen.Teile(definition))
         {
             foreach (AssignmentNode zuweisung in Laufnamen.Alle(gestarteter.Nodes).OfType<AssignmentNode>())

@@ -22,8 +22,8 @@ public static class Benachrichtigung
         // Any other notification setting sends nothing.
         return art switch
         {
-            Benachrichtigungsart.BeiFehler => !ergebnis.Erfolgreich,
-            Benachrichtigungsart.BeiJedemLauf => true,
+            Benachrichtigungsart.Fehler => !ergebnis.Erfolgreich,
+            Benachrichtigungsart.Immer => true,
             _ => false,
         };
     }

@@ -26,14 +26,14 @@ public static class Dateizeichen
         Wandle(inhalt, wahl, out _, herkunft);
 
     /// <summary>
-    /// Wertet Bytes als Text. Bei der Voreinstellung (Config) entscheidet der Inhalt, ob
+    /// Wertet Bytes als Text. Bei der Voreinstellung (Automatisch) entscheidet der Inhalt, ob
     /// er als LATIN1 oder als UTF8 gilt; ungültiges UTF-8 ist ein Fehler.
     /// </summary>
     public static string Wandle(byte[] inhalt, Domain.Dateizeichensatz wahl, out Domain.Dateizeichensatz galt, string herkunft = null!)
     {
         herkunft ??= Texte.Z_DieEingabedatei;
-        // Any choice other than Config is used as given, without looking at the content.
-        galt = wahl == Domain.Dateizeichensatz.Config
+        // Any choice other than Automatisch is used as given, without looking at the content.
+        galt = wahl == Domain.Dateizeichensatz.Automatisch
             ? Erkenne(inhalt, herkunft)
             : wahl;
 
@@ -57,7 +57,7 @@ public static class Dateizeichen
     {
         herkunft ??= Texte.Z_DieEingabedatei;
         if (inhalt.AsSpan().StartsWith(Utf8Marke))
-            return Domain.Dateizeichensatz.UTF8;
+            return Domain.Dateizeichensatz.Utf8;
 
         // Both byte orders of the UTF-16 mark are rejected.
         if (inhalt.Length >= 2 && ((inhalt[0] == 0xFF && inhalt[1] == 0xFE) || (inhalt[0] == 0xFE && inhalt[1] == 0xFF)))
@@ -75,7 +75,7 @@ public static class Dateizeichen
         // Bytes above 0x7F that are not valid UTF-8 fall back to Latin1 instead of failing; a lone
         // 0xE4 is such a case.
         return IstGueltigesUtf8(inhalt, out _)
-            ? Domain.Dateizeichensatz.UTF8
+            ? Domain.Dateizeichensatz.Utf8
             : Domain.Dateizeichensatz.Latin1;
     }
 
@@ -108,12 +108,12 @@ public static class Dateizeichen
         Domain.Dateizeichensatz wahl = Domain.Dateizeichensatz.Latin1,
         Domain.Dateizeichensatz wieDieEingabe = Domain.Dateizeichensatz.Latin1)
     {
-        // Config on output follows the encoding found for the input.
-        var gilt = wahl == Domain.Dateizeichensatz.Config ? wieDieEingabe : wahl;
+        // Automatisch on output follows the encoding found for the input.
+        var gilt = wahl == Domain.Dateizeichensatz.Automatisch ? wieDieEingabe : wahl;
         // The header is rewritten before encoding so the declared and the actual encoding agree.
         ausgabe = MitXmlZeichensatz(ausgabe, gilt);
 
-        if (gilt == Domain.Dateizeichensatz.UTF8)
+        if (gilt == Domain.Dateizeichensatz.Utf8)
             return Utf8OhneMarke.GetBytes(ausgabe);
 
         // Checked in advance because Encoding.Latin1 would otherwise put '?' in place of such
@@ -140,7 +140,7 @@ public static class Dateizeichen
         if (ende < 0)
             return ausgabe;
 
-        var name = gilt == Domain.Dateizeichensatz.UTF8 ? "utf-8" : "ISO-8859-1";
+        var name = gilt == Domain.Dateizeichensatz.Utf8 ? "utf-8" : "ISO-8859-1";
         var kopf = ausgabe.Substring(0, ende);
         // The backreference requires the same quote kind on both sides, and the search stays
         // inside the header.

@@ -43,7 +43,7 @@ public static class FieldFormatter
             wert = "0";
 
         // Bei Zahlfeldern wird der Initialwert als Zahl verglichen: "000" gilt wie "0".
-        if (field.Attribute == FieldAttribute.SuppressInitialValue && IstInitialzustand(field, wert))
+        if (field.Attribute == FieldAttribute.OnlyIfFilled && IstInitialzustand(field, wert))
             return "";
 
         return typ switch
@@ -61,7 +61,7 @@ public static class FieldFormatter
         Pruefe(field, wert, text.Length, record);
 
         // With trim attributes there is no padding, so the result can be shorter than Length.
-        return field.Attribute is FieldAttribute.TrimRight or FieldAttribute.TrimMargins
+        return field.Attribute is FieldAttribute.TrailingTruncation or FieldAttribute.Variable
             ? text
             : Fest(field, text, rechtsbuendig: false);
     }
@@ -69,8 +69,8 @@ public static class FieldFormatter
     private static string Beschnitten(FieldDefinition field, string text) =>
         field.Attribute switch
         {
-            FieldAttribute.TrimRight => text.TrimEnd(' '),
-            FieldAttribute.TrimMargins => text.Trim(),
+            FieldAttribute.TrailingTruncation => text.TrimEnd(' '),
+            FieldAttribute.Variable => text.Trim(),
             _ => text
         };
 
@@ -92,12 +92,12 @@ public static class FieldFormatter
         var stellen = mitVorzeichen ? field.Length - 1 : field.Length;
         Pruefe(field, wert, ziffern.Length + vorzeichen.Length, record);
 
-        if (field.Attribute is FieldAttribute.TrimRight or FieldAttribute.TrimMargins)
+        if (field.Attribute is FieldAttribute.TrailingTruncation or FieldAttribute.Variable)
             return vorzeichen + ziffern;
 
         // PadRight puts zeros on the right and so changes the number; Math.Max keeps Length 0 in S
         // from going negative.
-        return vorzeichen + (field.Attribute == FieldAttribute.PadRight
+        return vorzeichen + (field.Attribute == FieldAttribute.LeftAligned
             ? ziffern.PadRight(Math.Max(0, stellen), '0')
             : ziffern.PadLeft(Math.Max(0, stellen), '0'));
     }
@@ -110,7 +110,7 @@ public static class FieldFormatter
         var (ganz, dez, negativ) = Zerlege(zahl, field.Decimals);
         // With TrimMargins, 12.50 becomes 12.5; if all decimals are zero, the separator is left
         // out.
-        if (field.Attribute == FieldAttribute.TrimMargins)
+        if (field.Attribute == FieldAttribute.Variable)
             dez = dez.TrimEnd('0');
 
         var vorzeichen = negativ ? "-" : typ == '-' ? "+" : "";
@@ -119,7 +119,7 @@ public static class FieldFormatter
 
         return field.Attribute switch
         {
-            FieldAttribute.TrimRight or FieldAttribute.TrimMargins => text,
+            FieldAttribute.TrailingTruncation or FieldAttribute.Variable => text,
             _ => Fest(field, text, rechtsbuendig: true)
         };
     }
@@ -141,7 +141,7 @@ public static class FieldFormatter
             return text;
 
         // PadRight also aligns decimal fields to the left.
-        return rechtsbuendig && field.Attribute != FieldAttribute.PadRight
+        return rechtsbuendig && field.Attribute != FieldAttribute.LeftAligned
             ? text.PadLeft(field.Length, ' ')
             : text.PadRight(field.Length, ' ');
     }

@@ -97,7 +97,7 @@ public class Konverteraufruf
 
         if (laufdaten.Konfiguration is { } konfiguration
             && konfiguration.Benachrichtigung
-                != Benachrichtigungsart.Nichts)
+                != Benachrichtigungsart.Aus)
         {
             ergebnis = Benachrichtige(ergebnis, konfiguration, protokoll);
         }
@@ -419,7 +419,7 @@ public class Konverteraufruf
         }
 
         // Lies liefert den tatsaechlichen Zeichensatz der Eingabe.
-        var eingabezeichensatz = Dateizeichensatz.Windows1252;
+        var eingabezeichensatz = Dateizeichensatz.Latin1;
         var engine = new MappingEngine(definition);
         // Stored before Wandle so the log gets the engine's lists even if the conversion fails.
         daten.Engine = engine;
@@ -478,13 +478,13 @@ public class Konverteraufruf
         byte[]? zusatzbytes = null;
         try
         {
-            // For Hochzv the output is encoded as UTF-8 and wrapped in a PDF with the run's start
+            // For ZugferdPdf the output is encoded as UTF-8 and wrapped in a PDF with the run's start
             // time. The extra output is always written as plain bytes in the configured character
             // set.
-            bytes = konfiguration.Ausgabeart == Ausgabeart.Hochzv
+            bytes = konfiguration.Ausgabeart == Ausgabeart.ZugferdPdf
                 ? ZugferdPdf.Erzeuge(
                     Dateizeichen.Ausgabebytes(wandlung.Ausgabe,
-                        Dateizeichensatz.Utf8, Dateizeichensatz.Windows1252),
+                        Dateizeichensatz.Utf8, Dateizeichensatz.Latin1),
                     protokoll.Beginn)
                 : Dateizeichen.Ausgabebytes(wandlung.Ausgabe,
                     konfiguration.AusgabeZeichensatz, eingabezeichensatz);

@@ -41,7 +41,7 @@ public static class Lizenzbedarf
     /// Der Lizenzmangel, sobald einer der Texte EDIFACT enthält; sonst leer.
     /// </summary>
     public static string FehltNachInhalt(Lizenzstatus lizenz, params string[] texte) =>
-        texte.Any(IstEdifact) ? lizenz.Fehlt(Lizenzmodul.Trennzeichen) : "";
+        texte.Any(IstEdifact) ? lizenz.Fehlt(Lizenzmodul.Edifact) : "";
 
     /// <summary>
     /// Was einer Konfiguration fehlt: der Grund einer ungültigen Lizenz oder der Mangel des
@@ -64,8 +64,8 @@ public static class Lizenzbedarf
     /// </summary>
     public static string FehltImProbelauf(Lizenzstatus lizenz, string definitionstext, params string[] texte)
     {
-        // As a preview the Datei module is never required.
-        var fehlt = Fehlt(lizenz, new DslInterpreter().Interpret(definitionstext), Ausgabeart.Vorschau);
+        // As a preview the Zugferd module is never required: the preview is judged as file output.
+        var fehlt = Fehlt(lizenz, new DslInterpreter().Interpret(definitionstext), Ausgabeart.Datei);
         return fehlt.Length > 0 ? fehlt : FehltNachInhalt(lizenz, texte);
     }
 
@@ -95,18 +95,18 @@ public static class Lizenzbedarf
 
     public static IReadOnlyList<Lizenzmodul> Fuer(KonverterDefinition definition, Ausgabeart ausgabeart)
     {
-        var datei = ausgabeart == Ausgabeart.Datei;
+        var zugferd = ausgabeart == Ausgabeart.ZugferdPdf;
         var module = new List<Lizenzmodul>();
 
-        var edifacteingabe = definition.Source.Format != Datenformat.None;
-        // An Edifact or EdifactStrukturiert target written to a file needs no EdiFact module; any
-        // other target format does, and in preview these two do too.
-        var edifactausgabe = definition.Target.Format != Datenformat.None
-            && !(definition.Target.Format is Datenformat.Edifact or Datenformat.EdifactStrukturiert && datei);
-        // This order decides which missing module Fehlt reports first.
-        if (definition.Source.GroupDelimiter.Length > 0) module.Add(Lizenzmodul.Trennzeichen);
-        if (edifacteingabe || edifactausgabe) module.Add(Lizenzmodul.EdiFact);
-        if (datei) module.Add(Lizenzmodul.Datei);
+        var baumeingabe = definition.Source.Format != Datenformat.Getrennt;
+        // A JSON, XML or LAYOUT target needs the JsonXml module; a delimited target (EDIFACT is
+        // one, recognised by its content in FehltNachInhalt) does not.
+        var baumausgabe = definition.Target.Format != Datenformat.Getrennt;
+        // This order decides which missing module Fehlt reports first. A group delimiter marks an
+        // EDIFACT source.
+        if (definition.Source.GroupDelimiter.Length > 0) module.Add(Lizenzmodul.Edifact);
+        if (baumeingabe || baumausgabe) module.Add(Lizenzmodul.JsonXml);
+        if (zugferd) module.Add(Lizenzmodul.Zugferd);
         return module;
     }
 }

@@ -143,7 +143,7 @@ public class MappingEngine
         Quellsatz? aktuell = null;
         // For a tree source the record loop never sets aktuell, so the field, group and record
         // lambdas below yield "" there. Values come only through Wegwert.
-        Baumquelle? baum = _def.Source.Format == Datenformat.Text ? null : new Baumquelle(_def.Source, input);
+        Baumquelle? baum = _def.Source.Format == Datenformat.Getrennt ? null : new Baumquelle(_def.Source, input);
         Datenknoten? aktuellerKnoten = null;
         // The lambdas capture the locals aktuell and aktuellerKnoten, not their values, so each
         // call reads whichever record the loop is on at that moment.
@@ -183,7 +183,7 @@ public class MappingEngine
         var zielbaum = baumziel ? new Zielbaum(_def.Target.Format, _def.Target.Namensraeume) : null;
         // A PDF target without a template gets neither a template run nor a tree, so its records
         // are written as segments.
-        Vorlagenlauf? vorlagenlauf = _def.Target.Format == Datenformat.Pdf && _def.Target.Vorlage is { } vorlage
+        Vorlagenlauf? vorlagenlauf = _def.Target.Format == Datenformat.Layout && _def.Target.Vorlage is { } vorlage
             ? new Vorlagenlauf(vorlage, _def.Global)
             : null;
         // The additional target the mapping switched to, if any; what is written
@@ -357,7 +357,7 @@ public class MappingEngine
     /// </summary>
     private void ResetRecord(RecordDefinition record, RunExecutor exec)
     {
-        bool vorlage = _def.Target.Format == Datenformat.Pdf;
+        bool vorlage = _def.Target.Format == Datenformat.Layout;
         foreach (var field in record.Fields)
         {
             // A null DefaultValue becomes "". Both starting values pass through Laufwert, so
@@ -404,7 +404,7 @@ public class MappingEngine
             string inhalt = RunExecutor.Text(exec.GetVar(feld.Name));
             // The emptiness test formats with the field's own attribute. A skipped Required field
             // writes neither its element nor its fixed attributes.
-            if (feld.Attribute == FieldAttribute.Required && Formatiert(feld).Length == 0)
+            if (feld.Attribute == FieldAttribute.OnlyIfFilled && Formatiert(feld).Length == 0)
             {
                 continue;   // no value on the tree the rule does not keep
             }
@@ -434,7 +434,7 @@ public class MappingEngine
         Type = feld.Type,
         Length = feld.Length,
         Decimals = feld.Decimals,
-        Attribute = FieldAttribute.Strict,
+        Attribute = FieldAttribute.Variable,
         DefaultValue = feld.DefaultValue,
         Zielweg = feld.Zielweg,
     };

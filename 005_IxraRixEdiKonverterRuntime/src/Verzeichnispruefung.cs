@@ -27,7 +27,7 @@ public static class Verzeichnispruefung
     /// <param name="verzeichnis">Das Verzeichnis; leer, wenn es dem UNH entnommen wird.</param>
     public static Ergebnis Pruefe(KonverterDefinition definition, string verzeichnis, string eingabe, string ausgabe)
     {
-        if (definition.Global.Validate is Verzeichnispruefungsart.Ohne) return Ergebnis.Ohne;
+        if (definition.Global.Validate is Verzeichnispruefungsart.Aus) return Ergebnis.Ohne;
         // Only one side is checked: the input when the source has a group delimiter, otherwise the
         // output.
         var quelleGerichtet = definition.Source.GroupDelimiter.Length > 0;
@@ -73,7 +73,7 @@ public static class Verzeichnispruefung
     /// </summary>
     private static void Melde(string meldung, Verzeichnispruefungsart art, List<string> fehler, List<string> warnungen)
     {
-        if (art is Verzeichnispruefungsart.Fehler) fehler.Add(meldung); else warnungen.Add(meldung);
+        if (art is Verzeichnispruefungsart.Streng) fehler.Add(meldung); else warnungen.Add(meldung);
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ public static class Verzeichnispruefung
     {
         var meldung = $"{seite}: {befund.Message}";
         // Unlike Melde, a validator finding below Error stays a warning even in error mode.
-        if (art is Verzeichnispruefungsart.Fehler && befund.Severity is FindingSeverity.Error) fehler.Add(meldung); else warnungen.Add(meldung);
+        if (art is Verzeichnispruefungsart.Streng && befund.Severity is FindingSeverity.Error) fehler.Add(meldung); else warnungen.Add(meldung);
     }
 
     /// <summary>

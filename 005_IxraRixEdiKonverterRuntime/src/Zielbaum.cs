@@ -156,7 +156,7 @@ public sealed class Zielbaum
     /// <summary>
     /// Der Baum als Text — XML beim Format XML, sonst JSON.
     /// </summary>
-    public string AlsText() => _format == IxraRix.EdiKonverter.Domain.Datenformat.XML ? AlsXml() : AlsJson();
+    public string AlsText() => _format == IxraRix.EdiKonverter.Domain.Datenformat.Xml ? AlsXml() : AlsJson();
 
     private string AlsJson()
     {

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows;
 using IxraRix.EdiKonverter.Domain;
 using IxraRix.EdiKonverter.Edifact.Directories;

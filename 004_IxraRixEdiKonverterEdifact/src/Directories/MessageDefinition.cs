@@ -2,6 +2,7 @@ namespace IxraRix.EdiKonverter.Edifact.Directories;
 
 /// <summary>
 /// Ein Eintrag einer Nachrichtenart oder einer Segmentgruppe.
+/// An entry of a message type or of one of its segment groups.
 /// Der Form <c>SGn</c> wird eine Segmentgruppe, jeder andere Tag verweist auf ein Segment.
 /// </summary>
 public sealed class MessageEntry
@@ -16,8 +17,9 @@ public sealed class MessageEntry
     /// <summary>
     /// Upper bound on consecutive occurrences during structure building; 0 or less means the entry
     /// never matches.
+    /// 1 is also what the loader's ParseCount gives for a blank or unreadable count.
     /// </summary>
-    public required int MaxOccurs { get; init; }
+    public int MaxOccurs { get; init; } = 1;
 
     /// <summary>
     /// Only an uppercase "SG" followed by a digit marks a group, although the later group lookup by
@@ -35,15 +37,25 @@ public sealed class MessageEntry
     public override string ToString() => $"{Tag} {Status}{MaxOccurs}";
 }
 
+/// <summary>
+/// A segment group of a message type with its entries.
+/// </summary>
 public sealed class SegmentGroup
 {
     public required string Id { get; init; }
+    /// <summary>
+    /// Taken from the name column of the last row read for this group.
+    /// </summary>
     public string Label { get; set; } = "";
     public List<MessageEntry> Entries { get; } = [];
 
     public override string ToString() => string.Format(Texte.DirectoryModel_Text, Id, Entries.Count);
 }
 
+/// <summary>
+/// A message type such as INVOIC together with version, release, controlling
+/// agency and its structure of segments and segment groups.
+/// </summary>
 public sealed class MessageDefinition
 {
     public required string Id { get; init; }
@@ -54,6 +66,8 @@ public sealed class MessageDefinition
 
     /// <summary>
     /// Die Segmentfolge der Nachrichtenart — Kopfsegmente, Gruppen, Fußsegment.
+    /// Top-level entries in file order; the entries of segment groups are held in Groups, not
+    /// here.
     /// </summary>
     public List<MessageEntry> Entries { get; } = [];
 

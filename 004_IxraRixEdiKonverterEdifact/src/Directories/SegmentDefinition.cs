@@ -1,10 +1,15 @@
 namespace IxraRix.EdiKonverter.Edifact.Directories;
 
+/// <summary>
+/// A data element or composite data element in a segment with its requirement
+/// and maximum count.
+/// </summary>
 public sealed class SegmentEntry
 {
     /// <summary>
     /// The validator ignores this number and matches entries by list order, so Entries must be
     /// sorted by position.
+    /// Read with the count parser, so a blank or unreadable position becomes 1, not 0.
     /// </summary>
     public required int Position { get; init; }
 
@@ -14,7 +19,10 @@ public sealed class SegmentEntry
     /// </summary>
     public required string ElementId { get; init; }
     public required string Status { get; init; }
-    public required int MaxOccurs { get; init; }
+    /// <summary>
+    /// As in message entries, a blank or unreadable count defaults to 1.
+    /// </summary>
+    public int MaxOccurs { get; init; } = 1;
 
     /// <summary>
     /// Decided by the first letter alone, C or S in either case. An empty id counts as simple.
@@ -27,6 +35,7 @@ public sealed class SegmentEntry
     public override string ToString() => $"{Position:000} {ElementId} {Status}{MaxOccurs}";
 }
 
+/// <summary>A segment with its data elements and composite data elements in sequence.</summary>
 public sealed class SegmentDefinition
 {
     public required string Tag { get; init; }
@@ -36,6 +45,9 @@ public sealed class SegmentDefinition
     public override string ToString() => Tag + " – " + Name;
 }
 
+/// <summary>
+/// A component of a composite; it carries a representation instead of a maximum count.
+/// </summary>
 public sealed class CompositeEntry
 {
     /// <summary>
@@ -47,6 +59,8 @@ public sealed class CompositeEntry
     /// <summary>
     /// Always applied to a present component value; unlike simple elements, components cannot skip
     /// the format check.
+    /// Never null when built by the loader, which drops components whose representation fails
+    /// to parse.
     /// </summary>
     public required EdifactFormat Format { get; init; }
 
@@ -55,6 +69,7 @@ public sealed class CompositeEntry
     public override string ToString() => $"{Position:000} {ElementId} {Status} {Format}";
 }
 
+/// <summary>A composite data element with its components in sequence.</summary>
 public sealed class CompositeDefinition
 {
     public required string Id { get; init; }
@@ -64,6 +79,7 @@ public sealed class CompositeDefinition
     public override string ToString() => Id + " – " + Name;
 }
 
+/// <summary>A simple data element with its name, representation and change indicator.</summary>
 public sealed class ElementDefinition
 {
     public required string Id { get; init; }
@@ -71,8 +87,10 @@ public sealed class ElementDefinition
     /// <summary>
     /// Used for simple elements. An element id with no definition leaves the value without a format
     /// check.
+    /// Never null when loaded, since elements with an unreadable representation are skipped.
     /// </summary>
     public required EdifactFormat Format { get; init; }
+    /// <summary>Change indicator of the directory.</summary>
     public string ChangeIndicator { get; set; } = "";
 
     public override string ToString() => $"{Id} {Format} – {Name}";

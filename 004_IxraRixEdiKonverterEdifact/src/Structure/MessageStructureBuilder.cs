@@ -32,7 +32,7 @@ public class MessageStructureBuilder
         var structure = new MessageStructure
         {
             MessageType = type,
-            Reference = unh?.Value() ?? "",
+            Reference = unh?.Value(0) ?? "",
         };
 
         var definition = _directory.Message(type);

@@ -212,7 +212,7 @@ public static class EdifactNachInhouse
                 text.AppendLine(":       OR TMP-FORMAT = \"718\"");
                 text.AppendLine($":          {feld,-29} = SUBSTRING (1,8,{feld})");
                 text.AppendLine(":       END-IF");
-                var format = Feldbedeutung.Datumsformat(plan.Ursprung(feld), nachInhouse: false);
+                var format = Feldbedeutung.Datumsformat(plan.Ursprung(feld), outbound: false);
                 if (format is not null)
                 {
                     text.AppendLine($":       {feld,-32} = FORMAT-DATE ({feld}, \"{format}\")");
@@ -552,7 +552,7 @@ public static class EdifactNachInhouse
         text.AppendLine(":       OR TMP-FORMAT = \"718\"");
         text.AppendLine($":          {datum,-29} = SUBSTRING (1,8,{datum})");
         text.AppendLine(":       END-IF");
-        var format = Feldbedeutung.Datumsformat(plan.Ursprung(datum), nachInhouse: false);
+        var format = Feldbedeutung.Datumsformat(plan.Ursprung(datum), outbound: false);
         if (format is not null)
         {
             text.AppendLine($":       {datum,-32} = FORMAT-DATE ({datum}, \"{format}\")");

@@ -23,9 +23,9 @@ public static class Satzordnung
             {
                 // This runs after NachZusammenhang, so the text meaning overrides any refinement
                 // of these columns.
-                Bedeutung textbedeutung = rolle == Satzrolle.Kopftext ? Bedeutung.Kopftext : Bedeutung.Textdatum;
+                Bedeutung textbedeutung = rolle == Satzrolle.Kopftext ? Bedeutung.Kopftext : Bedeutung.Positionstext;
                 bedeutungen = bedeutungen
-                    .Select(b => b is Bedeutung.Unbekannt or Bedeutung.Kopftext or Bedeutung.Freitext or Bedeutung.Textdatum
+                    .Select(b => b is Bedeutung.Unbekannt or Bedeutung.Kopftext or Bedeutung.Positionstext
                         ? textbedeutung
                         : b)
                     .ToList();
@@ -137,7 +137,7 @@ public static class Satzordnung
             }
 
             // In a header, a tax rate column named "mwst" after a GLN becomes that party's VAT ID,
-            // and any other tax rate there becomes LoaMtn. In surcharge records a discount amount
+            // and any other tax rate there becomes SteuersatzVorgabe. In surcharge records a discount amount
             // counts as the surcharge amount.
             ergebnis.Add(rolle switch
             {
@@ -148,7 +148,7 @@ public static class Satzordnung
                 Satzrolle.Kopf when bedeutung == Bedeutung.Steuersatz =>
                     partei != null && Feldbedeutung.Vereinfache(satz.Spalten[i]) == "mwst"
                         ? Feldbedeutung.UStId(partei)
-                        : Bedeutung.LoaMtn,
+                        : Bedeutung.SteuersatzVorgabe,
                 Satzrolle.Kopfrabatt when bedeutung == Bedeutung.RabattProzent => Bedeutung.KopfrabattProzent,
                 Satzrolle.Kopfrabatt when bedeutung == Bedeutung.RabattBetrag => Bedeutung.KopfrabattBetrag,
                 Satzrolle.Positionsrabatt when bedeutung == Bedeutung.RabattProzent => Bedeutung.PositionsrabattProzent,
