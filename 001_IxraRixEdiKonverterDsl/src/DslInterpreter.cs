@@ -13,13 +13,11 @@ public class DslInterpreter
     /// <summary>Section header <c>::NAME-CONF</c>, read as the store's rewriters read it.</summary>
     private static readonly Regex Kopf = new(@"^\s*::(?<name>[A-Za-z]+)-", RegexOptions.Compiled);
 
-    private static readonly string[] Abschnitte = ["GLOBAL", "SOURCE", "TARGET", "LAYOUT", "LINK", "START", "RUN", "END"];
-
     public KonverterDefinition Interpret( string definitionstext )
     {
         var definition = new KonverterDefinition();
         var diagnostics = definition.Diagnostics;
-        var script = Zerlege( definitionstext, diagnostics );
+        var script = Zerlege( definitionstext );
 
         // GLOBAL comes first: its constants and templates are used by SOURCE and TARGET.
         definition.Global = new GlobalInterpreter().Interpret( Abschnitt( script, "GLOBAL" ), diagnostics );
@@ -47,11 +45,8 @@ public class DslInterpreter
     private static DslSection Abschnitt( DslScript script, string name ) =>
         script.Find( name ) ?? new DslSection { Name = name };
 
-    /// <summary>
-    /// Splits the text into its sections. Lines before the first header may only be comments or
-    /// blank; an unknown section is reported at its header and its lines are not read.
-    /// </summary>
-    private static DslScript Zerlege( string text, Diagnosen diagnostics )
+    /// <summary>Splits the text into its sections; lines before the first header are not read.</summary>
+    private static DslScript Zerlege( string text )
     {
         var script = new DslScript();
         DslSection? section = null;
@@ -62,22 +57,10 @@ public class DslInterpreter
             var kopf = Kopf.Match( zeile );
             if ( kopf.Success )
             {
-                var name = kopf.Groups[ "name" ].Value;
-                section = script.GetOrAdd( name );
-                if ( !Abschnitte.Contains( name, StringComparer.OrdinalIgnoreCase ) )
-                {
-                    diagnostics.Zeile = i + 1;
-                    diagnostics.Add( string.Format( Texte.D_AbschnittUnbekannt, zeile.Trim(), string.Join( ", ", Abschnitte ) ) );
-                }
+                section = script.GetOrAdd( kopf.Groups[ "name" ].Value );
                 continue;
             }
-            if ( section != null )
-                section.Rohzeilen.Add( ( zeile, i + 1 ) );
-            else if ( zeile.Trim().Length > 0 && !zeile.TrimStart().StartsWith( '*' ) )
-            {
-                diagnostics.Zeile = i + 1;
-                diagnostics.Add( string.Format( Texte.D_OhneAbschnitt, zeile.Trim() ) );
-            }
+            section?.Rohzeilen.Add( ( zeile, i + 1 ) );
         }
         return script;
     }

@@ -34,10 +34,6 @@ internal class Texte
 
     internal static string B_NichtErkannt => ResourceManager.GetString("B_NichtErkannt", resourceCulture)!;
 
-    internal static string D_AbschnittUnbekannt => ResourceManager.GetString("D_AbschnittUnbekannt", resourceCulture)!;
-
-    internal static string D_OhneAbschnitt => ResourceManager.GetString("D_OhneAbschnitt", resourceCulture)!;
-
     internal static string FD_Format => ResourceManager.GetString("FD_Format", resourceCulture)!;
 
     internal static string FD_KeinDatum => ResourceManager.GetString("FD_KeinDatum", resourceCulture)!;

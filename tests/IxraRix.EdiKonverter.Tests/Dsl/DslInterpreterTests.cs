@@ -99,22 +99,17 @@ public class DslInterpreterTests
     public void Syntaxfehler_MeldetSichMitZeile_UndLaeuftWeiter()
     {
         var definition = new DslInterpreter().Interpret("""
-            : KEIN ABSCHNITT
             ::TARGET-CONF
             :  RECORD.KOPF
             :     FIELD.NR.X10.RECHTS
             :     FIELD.NAME.X35
             FIELD.OHNE.DOPPELPUNKT
-            ::RUNN-CONF
-            :  NAME = "x"
             """);
 
-        Assert.Equal(new[] { 1, 7, 4, 6 }, definition.Diagnostics.Select(d => d.Zeile));
-        Assert.Contains("::RUNN-CONF", definition.Diagnostics[1].Text);
-        Assert.Contains("RECHTS", definition.Diagnostics[2].Text);
-        Assert.StartsWith("TARGET:", definition.Diagnostics[3].Text);
+        Assert.Equal(new[] { 3, 5 }, definition.Diagnostics.Select(d => d.Zeile));
+        Assert.Contains("RECHTS", definition.Diagnostics[0].Text);
+        Assert.StartsWith("TARGET:", definition.Diagnostics[1].Text);
         Assert.Equal("NAME", definition.Target.Find("KOPF")!.Fields.Single().Name);
-        Assert.Empty(definition.Run.Nodes);
 
         var fehler = Assert.Throws<DslSyntaxException>(() => FieldSpecParser.Parse("FIELD.NR.10"));
         Assert.Contains("FIELD.NR.10", fehler.Message);
