@@ -30,7 +30,7 @@ public sealed record Laufeintrag(Laufprotokoll Lauf)
     public string Meldung => Lauf.Meldung;
 
     /// <summary>Wahr, wenn der Lauf erfolgreich war.</summary>
-    public bool Erfolgreich => Wert is Rueckgabewert.Ok or Rueckgabewert.WarnungMeldung;
+    public bool Erfolgreich => Wert is Rueckgabewert.Erfolgreich or Rueckgabewert.ErfolgreichMitWarnungen;
 
     /// <summary>Rückmeldung als Kurzform: Zahl – Text.</summary>
     public string Ergebnis => $"{(int)Wert} – {Rueckgabewerte.Text(Wert)}";

@@ -53,10 +53,11 @@ public partial class MainWindow : FluentWindow
 
     /// <summary>
     /// Meldung im einzigen Hinweisfeld, überschreibend.
-    /// Meldungen außer Fehlern räumen sich nach einigen Sekunden wieder; <paramref name="bleibt"/> behält sie stehen,
-    /// Schließen schafft sie sofort aus dem Weg.
+    /// Meldungen außer Fehlern räumen sich nach einigen Sekunden wieder; <paramref name="permanent"/> behält sie stehen,
+    /// <paramref name="ausklingend"/> räumt auch einen Fehler. Schließen schafft sie sofort aus dem Weg.
     /// </summary>
-    public static void Hinweis(string titel, string text, InfoBarSeverity art, bool bleibt = false)
+    public static void Hinweis(string titel, string text = "", InfoBarSeverity art = InfoBarSeverity.Success,
+        bool permanent = false, bool ausklingend = false)
     {
         if (_instanz is not { } fenster)
         {
@@ -68,8 +69,8 @@ public partial class MainWindow : FluentWindow
         fenster.Hinweisleiste.Message = text;
         fenster.Hinweisleiste.Severity = art;
         fenster.Hinweisleiste.IsOpen = true;
-        // Errors stay open until the user closes them.
-        if (!bleibt && art != InfoBarSeverity.Error)
+        // Errors stay open until the user closes them, unless they are to fade out.
+        if (!permanent && (art != InfoBarSeverity.Error || ausklingend))
         {
             fenster._ausblenden.Start();
         }

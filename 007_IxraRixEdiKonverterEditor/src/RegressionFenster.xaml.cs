@@ -60,9 +60,9 @@ public partial class RegressionFenster : Window
                     var name = r.Test.Name;
                     // A not-checkable test shows "!" but is still coloured red, because the colour
                     // depends only on Bestanden.
-                    var status = r.Bestanden ? "✓" : r.Ausgang == Testausgang.NichtPrüfbar ? "!" : "✗";
+                    var status = r.Bestanden ? "✓" : r.Ausgang == Testausgang.Befunde ? "!" : "✗";
                     var hinweis = r.Bestanden ? Texte.Regression_Bestanden
-                        : r.Ausgang == Testausgang.NichtPrüfbar ? r.Grund ?? ""
+                        : r.Ausgang == Testausgang.Befunde ? r.Grund ?? ""
                         : $"{r.Abweichung}";
                     return new Pruefzeile(art, name, status, hinweis, r.Bestanden ? gruen : rot);
                 })

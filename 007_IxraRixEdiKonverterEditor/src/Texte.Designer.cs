@@ -59,9 +59,27 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string A_AblaufTitel {
+            get {
+                return ResourceManager.GetString("A_AblaufTitel", resourceCulture);
+            }
+        }
+        
         public static string A_Aendert {
             get {
                 return ResourceManager.GetString("A_Aendert", resourceCulture);
+            }
+        }
+        
+        public static string A_Anfang {
+            get {
+                return ResourceManager.GetString("A_Anfang", resourceCulture);
+            }
+        }
+        
+        public static string A_AnfangTooltip {
+            get {
+                return ResourceManager.GetString("A_AnfangTooltip", resourceCulture);
             }
         }
         
@@ -74,6 +92,18 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string A_AufgezeichnetTitel {
             get {
                 return ResourceManager.GetString("A_AufgezeichnetTitel", resourceCulture);
+            }
+        }
+        
+        public static string A_AusgabeTitel {
+            get {
+                return ResourceManager.GetString("A_AusgabeTitel", resourceCulture);
+            }
+        }
+        
+        public static string A_BeobachtungAufheben {
+            get {
+                return ResourceManager.GetString("A_BeobachtungAufheben", resourceCulture);
             }
         }
         
@@ -101,6 +131,42 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string A_Ende {
+            get {
+                return ResourceManager.GetString("A_Ende", resourceCulture);
+            }
+        }
+        
+        public static string A_EndeTooltip {
+            get {
+                return ResourceManager.GetString("A_EndeTooltip", resourceCulture);
+            }
+        }
+        
+        public static string A_FeldBeobachten {
+            get {
+                return ResourceManager.GetString("A_FeldBeobachten", resourceCulture);
+            }
+        }
+        
+        public static string A_Felder {
+            get {
+                return ResourceManager.GetString("A_Felder", resourceCulture);
+            }
+        }
+        
+        public static string A_FeldFilter {
+            get {
+                return ResourceManager.GetString("A_FeldFilter", resourceCulture);
+            }
+        }
+        
+        public static string A_FeldHalten {
+            get {
+                return ResourceManager.GetString("A_FeldHalten", resourceCulture);
+            }
+        }
+        
         public static string A_Gekuerzt {
             get {
                 return ResourceManager.GetString("A_Gekuerzt", resourceCulture);
@@ -110,6 +176,42 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string A_GekuerztText {
             get {
                 return ResourceManager.GetString("A_GekuerztText", resourceCulture);
+            }
+        }
+        
+        public static string A_HaltepunkteLoeschen {
+            get {
+                return ResourceManager.GetString("A_HaltepunkteLoeschen", resourceCulture);
+            }
+        }
+        
+        public static string A_HaltepunkteLoeschenTooltip {
+            get {
+                return ResourceManager.GetString("A_HaltepunkteLoeschenTooltip", resourceCulture);
+            }
+        }
+        
+        public static string A_HaltWeiter {
+            get {
+                return ResourceManager.GetString("A_HaltWeiter", resourceCulture);
+            }
+        }
+        
+        public static string A_HaltWeiterTooltip {
+            get {
+                return ResourceManager.GetString("A_HaltWeiterTooltip", resourceCulture);
+            }
+        }
+        
+        public static string A_HaltZurueck {
+            get {
+                return ResourceManager.GetString("A_HaltZurueck", resourceCulture);
+            }
+        }
+        
+        public static string A_HaltZurueckTooltip {
+            get {
+                return ResourceManager.GetString("A_HaltZurueckTooltip", resourceCulture);
             }
         }
         
@@ -155,9 +257,39 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string A_QuellsatzTitel {
+            get {
+                return ResourceManager.GetString("A_QuellsatzTitel", resourceCulture);
+            }
+        }
+        
         public static string A_Satz {
             get {
                 return ResourceManager.GetString("A_Satz", resourceCulture);
+            }
+        }
+        
+        public static string A_SatzWeiter {
+            get {
+                return ResourceManager.GetString("A_SatzWeiter", resourceCulture);
+            }
+        }
+        
+        public static string A_SatzWeiterTooltip {
+            get {
+                return ResourceManager.GetString("A_SatzWeiterTooltip", resourceCulture);
+            }
+        }
+        
+        public static string A_SatzZurueck {
+            get {
+                return ResourceManager.GetString("A_SatzZurueck", resourceCulture);
+            }
+        }
+        
+        public static string A_SatzZurueckTooltip {
+            get {
+                return ResourceManager.GetString("A_SatzZurueckTooltip", resourceCulture);
             }
         }
         
@@ -185,6 +317,18 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string A_Weiter {
+            get {
+                return ResourceManager.GetString("A_Weiter", resourceCulture);
+            }
+        }
+        
+        public static string A_WeiterTooltip {
+            get {
+                return ResourceManager.GetString("A_WeiterTooltip", resourceCulture);
+            }
+        }
+        
         public static string A_Zeile {
             get {
                 return ResourceManager.GetString("A_Zeile", resourceCulture);
@@ -194,6 +338,18 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string A_ZeileKurz {
             get {
                 return ResourceManager.GetString("A_ZeileKurz", resourceCulture);
+            }
+        }
+        
+        public static string A_Zurueck {
+            get {
+                return ResourceManager.GetString("A_Zurueck", resourceCulture);
+            }
+        }
+        
+        public static string A_ZurueckTooltip {
+            get {
+                return ResourceManager.GetString("A_ZurueckTooltip", resourceCulture);
             }
         }
         
@@ -1445,6 +1601,12 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_AbweichungTitel {
+            get {
+                return ResourceManager.GetString("K_AbweichungTitel", resourceCulture);
+            }
+        }
+        
         public static string K_AenderungenSpeichern {
             get {
                 return ResourceManager.GetString("K_AenderungenSpeichern", resourceCulture);
@@ -1457,6 +1619,18 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_AllePruefen {
+            get {
+                return ResourceManager.GetString("K_AllePruefen", resourceCulture);
+            }
+        }
+        
+        public static string K_AlsTestMerkenTooltip {
+            get {
+                return ResourceManager.GetString("K_AlsTestMerkenTooltip", resourceCulture);
+            }
+        }
+        
         public static string K_AnzahlBefunde {
             get {
                 return ResourceManager.GetString("K_AnzahlBefunde", resourceCulture);
@@ -1466,6 +1640,18 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string K_Ausgabe {
             get {
                 return ResourceManager.GetString("K_Ausgabe", resourceCulture);
+            }
+        }
+        
+        public static string K_AusgabeAnfang {
+            get {
+                return ResourceManager.GetString("K_AusgabeAnfang", resourceCulture);
+            }
+        }
+        
+        public static string K_AusgabeEnde {
+            get {
+                return ResourceManager.GetString("K_AusgabeEnde", resourceCulture);
             }
         }
         
@@ -1490,6 +1676,24 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string K_BefundzeilenRot {
             get {
                 return ResourceManager.GetString("K_BefundzeilenRot", resourceCulture);
+            }
+        }
+        
+        public static string K_BeispielLaden {
+            get {
+                return ResourceManager.GetString("K_BeispielLaden", resourceCulture);
+            }
+        }
+        
+        public static string K_BeispielLadenTooltip {
+            get {
+                return ResourceManager.GetString("K_BeispielLadenTooltip", resourceCulture);
+            }
+        }
+        
+        public static string K_BeispielTitel {
+            get {
+                return ResourceManager.GetString("K_BeispielTitel", resourceCulture);
             }
         }
         
@@ -1529,6 +1733,12 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_Ergebnis {
+            get {
+                return ResourceManager.GetString("K_Ergebnis", resourceCulture);
+            }
+        }
+        
         public static string K_ErrorKopf {
             get {
                 return ResourceManager.GetString("K_ErrorKopf", resourceCulture);
@@ -1556,6 +1766,12 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string K_ErsetztRueckgaengig {
             get {
                 return ResourceManager.GetString("K_ErsetztRueckgaengig", resourceCulture);
+            }
+        }
+        
+        public static string K_ErwartungUebernehmenTooltip {
+            get {
+                return ResourceManager.GetString("K_ErwartungUebernehmenTooltip", resourceCulture);
             }
         }
         
@@ -1613,6 +1829,18 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_Konverter {
+            get {
+                return ResourceManager.GetString("K_Konverter", resourceCulture);
+            }
+        }
+        
+        public static string K_KonverterName {
+            get {
+                return ResourceManager.GetString("K_KonverterName", resourceCulture);
+            }
+        }
+        
         public static string K_LiestHier {
             get {
                 return ResourceManager.GetString("K_LiestHier", resourceCulture);
@@ -1625,6 +1853,18 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_MitNachsatz {
+            get {
+                return ResourceManager.GetString("K_MitNachsatz", resourceCulture);
+            }
+        }
+        
+        public static string K_MitNachsatzTooltip {
+            get {
+                return ResourceManager.GetString("K_MitNachsatzTooltip", resourceCulture);
+            }
+        }
+        
         public static string K_MusterEingefuegt {
             get {
                 return ResourceManager.GetString("K_MusterEingefuegt", resourceCulture);
@@ -1634,6 +1874,24 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string K_MusterEingefuegtText {
             get {
                 return ResourceManager.GetString("K_MusterEingefuegtText", resourceCulture);
+            }
+        }
+        
+        public static string K_MusterEinsetzen {
+            get {
+                return ResourceManager.GetString("K_MusterEinsetzen", resourceCulture);
+            }
+        }
+        
+        public static string K_MusterEinsetzenTooltip {
+            get {
+                return ResourceManager.GetString("K_MusterEinsetzenTooltip", resourceCulture);
+            }
+        }
+        
+        public static string K_Neu {
+            get {
+                return ResourceManager.GetString("K_Neu", resourceCulture);
             }
         }
         
@@ -1691,6 +1949,12 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_Partner {
+            get {
+                return ResourceManager.GetString("K_Partner", resourceCulture);
+            }
+        }
+        
         public static string K_Position {
             get {
                 return ResourceManager.GetString("K_Position", resourceCulture);
@@ -1715,9 +1979,21 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_Speichern {
+            get {
+                return ResourceManager.GetString("K_Speichern", resourceCulture);
+            }
+        }
+        
         public static string K_SuchmusterUngueltig {
             get {
                 return ResourceManager.GetString("K_SuchmusterUngueltig", resourceCulture);
+            }
+        }
+        
+        public static string K_Test {
+            get {
+                return ResourceManager.GetString("K_Test", resourceCulture);
             }
         }
         
@@ -1739,6 +2015,12 @@ namespace IxraRix.EdiKonverter.Editor {
             }
         }
         
+        public static string K_TestlaufTitel {
+            get {
+                return ResourceManager.GetString("K_TestlaufTitel", resourceCulture);
+            }
+        }
+        
         public static string K_TestlaufWandlungsfehler {
             get {
                 return ResourceManager.GetString("K_TestlaufWandlungsfehler", resourceCulture);
@@ -1748,6 +2030,42 @@ namespace IxraRix.EdiKonverter.Editor {
         public static string K_TestlaufWarnungen {
             get {
                 return ResourceManager.GetString("K_TestlaufWarnungen", resourceCulture);
+            }
+        }
+        
+        public static string K_TestLoeschen {
+            get {
+                return ResourceManager.GetString("K_TestLoeschen", resourceCulture);
+            }
+        }
+        
+        public static string K_TestLoeschenTooltip {
+            get {
+                return ResourceManager.GetString("K_TestLoeschenTooltip", resourceCulture);
+            }
+        }
+        
+        public static string K_TestsPruefen {
+            get {
+                return ResourceManager.GetString("K_TestsPruefen", resourceCulture);
+            }
+        }
+        
+        public static string K_TestsPruefenTooltip {
+            get {
+                return ResourceManager.GetString("K_TestsPruefenTooltip", resourceCulture);
+            }
+        }
+        
+        public static string K_TestsTitel {
+            get {
+                return ResourceManager.GetString("K_TestsTitel", resourceCulture);
+            }
+        }
+        
+        public static string K_VerzeichnisAusgabe {
+            get {
+                return ResourceManager.GetString("K_VerzeichnisAusgabe", resourceCulture);
             }
         }
         

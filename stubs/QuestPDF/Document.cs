@@ -162,18 +162,16 @@ internal static class Pdfdatei
     /// <summary>The document information as XMP (it must match the Info dictionary), with the PDF/A id.</summary>
     internal static string Beschreibung(DocumentMetadata m, string produzent, PDFA_Conformance? stufe)
     {
-        string Feld(string? wert, string muster) => wert == null ? "" : string.Format(muster, SecurityElement.Escape(wert)) + "\n";
+        string Feld(string? wert, string name, string art = "")
+            => wert == null ? "" : art.Length == 0 ? $"<{name}>{SecurityElement.Escape(wert)}</{name}>\n"
+                : $"<{name}><rdf:{art}><rdf:li{(art == "Alt" ? " xml:lang=\"x-default\"" : "")}>{SecurityElement.Escape(wert)}</rdf:li></rdf:{art}></{name}>\n";
         return "<rdf:Description rdf:about=\"\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:xmp=\"http://ns.adobe.com/xap/1.0/\""
             + " xmlns:pdf=\"http://ns.adobe.com/pdf/1.3/\" xmlns:pdfaid=\"http://www.aiim.org/pdfa/ns/id/\">\n"
-            + "<dc:format>application/pdf</dc:format>\n"
-            + Feld(m.Title, "<dc:title><rdf:Alt><rdf:li xml:lang=\"x-default\">{0}</rdf:li></rdf:Alt></dc:title>")
-            + Feld(m.Author, "<dc:creator><rdf:Seq><rdf:li>{0}</rdf:li></rdf:Seq></dc:creator>")
-            + Feld(m.Subject, "<dc:description><rdf:Alt><rdf:li xml:lang=\"x-default\">{0}</rdf:li></rdf:Alt></dc:description>")
-            + Feld(m.Creator, "<xmp:CreatorTool>{0}</xmp:CreatorTool>")
-            + Feld(m.CreationDate.ToString("yyyy-MM-ddTHH:mm:sszzz"), "<xmp:CreateDate>{0}</xmp:CreateDate>")
-            + Feld(m.ModifiedDate.ToString("yyyy-MM-ddTHH:mm:sszzz"), "<xmp:ModifyDate>{0}</xmp:ModifyDate>")
-            + Feld(produzent, "<pdf:Producer>{0}</pdf:Producer>")
-            + (stufe == PDFA_Conformance.PDFA_3B ? "<pdfaid:part>3</pdfaid:part>\n<pdfaid:conformance>B</pdfaid:conformance>\n" : "")
+            + Feld("application/pdf", "dc:format") + Feld(m.Title, "dc:title", "Alt") + Feld(m.Author, "dc:creator", "Seq")
+            + Feld(m.Subject, "dc:description", "Alt") + Feld(m.Creator, "xmp:CreatorTool")
+            + Feld(m.CreationDate.ToString("yyyy-MM-ddTHH:mm:sszzz"), "xmp:CreateDate")
+            + Feld(m.ModifiedDate.ToString("yyyy-MM-ddTHH:mm:sszzz"), "xmp:ModifyDate") + Feld(produzent, "pdf:Producer")
+            + (stufe == PDFA_Conformance.PDFA_3B ? Feld("3", "pdfaid:part") + Feld("B", "pdfaid:conformance") : "")
             + "</rdf:Description>";
     }
 
@@ -209,6 +207,7 @@ internal static class Pdfdatei
     {
         var aus = new MemoryStream();
         pdf.Save(aus, false);
+        aus.Seek(0, SeekOrigin.End);
         string datei = Encoding.Latin1.GetString(aus.GetBuffer(), 0, (int)aus.Length);
         Match trailer = Regex.Matches(datei, @"trailer\s*(<<.*?>>).*?startxref\s*(\d+)", RegexOptions.Singleline)[^1];
         int nummer = pdf.Internals.Catalog.Elements.GetReference("/Metadata")!.ObjectNumber;

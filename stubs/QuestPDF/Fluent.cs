@@ -29,19 +29,18 @@ public sealed class PageDescriptor
 
 public sealed class ColumnDescriptor
 {
-    internal Spalte Spalte { get; } = new();
+    private readonly Spalte spalte;
 
-    public IContainer Item()
-    {
-        var eintrag = new Behaelter();
-        Spalte.Eintraege.Add(eintrag);
-        return eintrag;
-    }
+    internal ColumnDescriptor(Spalte spalte) => this.spalte = spalte;
+
+    public IContainer Item() => ContainerExtensions.Neu(spalte.Eintraege);
 }
 
 public sealed class RowDescriptor
 {
-    internal Reihe Reihe { get; } = new();
+    private readonly Reihe reihe;
+
+    internal RowDescriptor(Reihe reihe) => this.reihe = reihe;
 
     public IContainer RelativeItem(float anteil = 1) => Neu(anteil, false);
     public IContainer ConstantItem(float breite, Unit einheit = Unit.Point) => Neu(Masse.Punkte(breite, einheit), true);
@@ -49,55 +48,40 @@ public sealed class RowDescriptor
     private Behaelter Neu(double wert, bool fest)
     {
         var eintrag = new Behaelter();
-        Reihe.Eintraege.Add((eintrag, wert, fest));
+        reihe.Eintraege.Add((eintrag, wert, fest));
         return eintrag;
     }
 }
 
 public sealed class TableColumnsDefinitionDescriptor
 {
-    internal List<(double Wert, bool Fest)> Spalten { get; } = new();
+    private readonly List<(double Wert, bool Fest)> spalten;
 
-    public void ConstantColumn(float breite, Unit einheit = Unit.Point) => Spalten.Add((Masse.Punkte(breite, einheit), true));
-    public void RelativeColumn(float anteil = 1) => Spalten.Add((anteil, false));
+    internal TableColumnsDefinitionDescriptor(List<(double Wert, bool Fest)> spalten) => this.spalten = spalten;
+
+    public void ConstantColumn(float breite, Unit einheit = Unit.Point) => spalten.Add((Masse.Punkte(breite, einheit), true));
+    public void RelativeColumn(float anteil = 1) => spalten.Add((anteil, false));
 }
 
 public sealed class TableCellDescriptor
 {
-    internal List<Behaelter> Zellen { get; } = new();
+    private readonly List<Behaelter> zellen;
 
-    public IContainer Cell()
-    {
-        var zelle = new Behaelter();
-        Zellen.Add(zelle);
-        return zelle;
-    }
+    internal TableCellDescriptor(List<Behaelter> zellen) => this.zellen = zellen;
+
+    public IContainer Cell() => ContainerExtensions.Neu(zellen);
 }
 
 public sealed class TableDescriptor
 {
-    internal Tabelle Tabelle { get; } = new();
+    private readonly Tabelle tabelle;
 
-    public void ColumnsDefinition(Action<TableColumnsDefinitionDescriptor> handler)
-    {
-        var spalten = new TableColumnsDefinitionDescriptor();
-        handler(spalten);
-        Tabelle.Spalten.AddRange(spalten.Spalten);
-    }
+    internal TableDescriptor(Tabelle tabelle) => this.tabelle = tabelle;
 
-    public void Header(Action<TableCellDescriptor> handler)
-    {
-        var kopf = new TableCellDescriptor();
-        handler(kopf);
-        Tabelle.Kopfzellen.AddRange(kopf.Zellen);
-    }
+    public void ColumnsDefinition(Action<TableColumnsDefinitionDescriptor> handler) => handler(new(tabelle.Spalten));
+    public void Header(Action<TableCellDescriptor> handler) => handler(new(tabelle.Kopfzellen));
 
-    public IContainer Cell()
-    {
-        var zelle = new Behaelter();
-        Tabelle.Zellen.Add(zelle);
-        return zelle;
-    }
+    public IContainer Cell() => ContainerExtensions.Neu(tabelle.Zellen);
 }
 
 public class TextSpanDescriptor
@@ -126,22 +110,30 @@ public sealed class TextBlockDescriptor : TextSpanDescriptor
 
 public sealed class TextDescriptor
 {
-    internal Textblock Block { get; } = new();
+    private readonly Textblock block;
 
-    public void DefaultTextStyle(Func<TextStyle, TextStyle> stil) => Block.Vorgabe = stil(new TextStyle());
+    internal TextDescriptor(Textblock block) => this.block = block;
+
+    public void DefaultTextStyle(Func<TextStyle, TextStyle> stil) => block.Vorgabe = stil(new TextStyle());
     public TextSpanDescriptor Span(string? text) => Neu(new TextSpanDescriptor(_ => text ?? ""));
     public TextSpanDescriptor CurrentPageNumber() => Neu(new TextSpanDescriptor(k => k.Seite.ToString()));
     public TextSpanDescriptor TotalPages() => Neu(new TextSpanDescriptor(k => k.Seiten.ToString()));
 
     private TextSpanDescriptor Neu(TextSpanDescriptor spanne)
     {
-        Block.Spannen.Add(spanne);
+        block.Spannen.Add(spanne);
         return spanne;
     }
 }
 
 public static class ContainerExtensions
 {
+    internal static Behaelter Neu(List<Behaelter> liste)
+    {
+        liste.Add(new Behaelter());
+        return liste[^1];
+    }
+
     private static T Setze<T>(IContainer container, T element) where T : Element
     {
         ((Behaelter)container).Kind = element;
@@ -174,38 +166,15 @@ public static class ContainerExtensions
 
     public static void Element(this IContainer c, Action<IContainer> handler) => handler(Setze(c, new Behaelter()));
 
-    public static void Column(this IContainer c, Action<ColumnDescriptor> handler)
-    {
-        var spalte = new ColumnDescriptor();
-        handler(spalte);
-        Setze(c, spalte.Spalte);
-    }
-
-    public static void Row(this IContainer c, Action<RowDescriptor> handler)
-    {
-        var reihe = new RowDescriptor();
-        handler(reihe);
-        Setze(c, reihe.Reihe);
-    }
-
-    public static void Table(this IContainer c, Action<TableDescriptor> handler)
-    {
-        var tabelle = new TableDescriptor();
-        handler(tabelle);
-        Setze(c, tabelle.Tabelle);
-    }
+    public static void Column(this IContainer c, Action<ColumnDescriptor> handler) => handler(new(Setze(c, new Spalte())));
+    public static void Row(this IContainer c, Action<RowDescriptor> handler) => handler(new(Setze(c, new Reihe())));
+    public static void Table(this IContainer c, Action<TableDescriptor> handler) => handler(new(Setze(c, new Tabelle())));
+    public static void Text(this IContainer c, Action<TextDescriptor> handler) => handler(new(Setze(c, new Textblock())));
 
     public static TextBlockDescriptor Text(this IContainer c, string? text)
     {
         var spanne = new TextBlockDescriptor(text ?? "");
         Setze(c, new Textblock()).Spannen.Add(spanne);
         return spanne;
-    }
-
-    public static void Text(this IContainer c, Action<TextDescriptor> handler)
-    {
-        var text = new TextDescriptor();
-        handler(text);
-        Setze(c, text.Block);
     }
 }

@@ -21,18 +21,14 @@ internal sealed class Kontext(XGraphics g, TextStyle stil)
 
     public XFont Schrift(TextStyle s)
     {
-        var schluessel = (s.Familie ?? "Default", (double)(s.Groesse ?? 12), s.Fett ?? false);
-        if (!schriften.TryGetValue(schluessel, out XFont? schrift))
-        {
-            schrift = new XFont(schluessel.Item1, schluessel.Item2,
-                schluessel.Item3 ? XFontStyleEx.Bold : XFontStyleEx.Regular);
-            schriften[schluessel] = schrift;
-        }
+        var (familie, groesse, fett) = (s.Familie ?? "Default", (double)(s.Groesse ?? 12), s.Fett ?? false);
+        if (!schriften.TryGetValue((familie, groesse, fett), out XFont? schrift))
+            schriften[(familie, groesse, fett)] = schrift = new XFont(familie, groesse, fett ? XFontStyleEx.Bold : XFontStyleEx.Regular);
         return schrift;
     }
 }
 
-/// <summary>An unbreakable slice of content; <see cref="Kopf"/> repeats above it after a page break.</summary>
+/// <summary>An unbreakable slice of content; <see cref="Kopf"/> goes above it when it opens a page.</summary>
 internal sealed record Block(double Hoehe, Action<Kontext, double> Zeichne, IReadOnlyList<Block>? Kopf = null);
 
 internal abstract class Element
@@ -78,10 +74,13 @@ internal sealed class Polster(double links, double oben, double rechts, double u
     public override void Zeichne(Kontext k, double x, double y, double breite, double hoehe)
         => base.Zeichne(k, x + links, y + oben, breite - links - rechts, hoehe - oben - unten);
 
+    /// <summary>The top padding also opens every further page the child runs onto.</summary>
     public override IEnumerable<Block> Teile(Kontext k, double x, double breite)
     {
-        if (oben > 0) yield return new Block(oben, (_, _) => { });
-        foreach (Block b in base.Teile(k, x + links, Math.Max(0, breite - links - rechts))) yield return b;
+        var abstand = new Block(oben, (_, _) => { });
+        if (oben > 0) yield return abstand;
+        foreach (Block b in base.Teile(k, x + links, Math.Max(0, breite - links - rechts)))
+            yield return oben > 0 ? b with { Kopf = [abstand, .. b.Kopf ?? []] } : b;
         if (unten > 0) yield return new Block(unten, (_, _) => { });
     }
 }

@@ -280,7 +280,7 @@ public partial class EinstellungenSeite : Page
 
     private void ZeigeSmtp(GlobaleKonfiguration konfiguration)
     {
-        (konfiguration.Versandart == Versandart.GraphApi ? VersandGraph : VersandSmtp).IsChecked = true;
+        (konfiguration.Versandart == Versandart.Graph ? VersandGraph : VersandSmtp).IsChecked = true;
         ZeigeVersandart();
         SmtpServer.Text = konfiguration.SmtpServer;
         SmtpPort.Text = konfiguration.SmtpPort.ToString();
@@ -298,14 +298,14 @@ public partial class EinstellungenSeite : Page
     }
 
     /// <summary>Die gewählte Versandart; ohne Wahl von Graph gilt SMTP.</summary>
-    private Versandart GewaehlteVersandart => VersandGraph.IsChecked == true ? Versandart.GraphApi : Versandart.Smtp;
+    private Versandart GewaehlteVersandart => VersandGraph.IsChecked == true ? Versandart.Graph : Versandart.Smtp;
 
     private void Versandart_Checked(object sender, RoutedEventArgs e) => ZeigeVersandart();
 
     /// <summary>Die Reihe der Gegenstelle, die nicht angesprochen wird, bleibt ausgeblendet.</summary>
     private void ZeigeVersandart()
     {
-        bool graph = GewaehlteVersandart == Versandart.GraphApi;
+        bool graph = GewaehlteVersandart == Versandart.Graph;
         GraphFelder.Visibility = graph ? Visibility.Visible : Visibility.Collapsed;
         SmtpFelder.Visibility = graph ? Visibility.Collapsed : Visibility.Visible;
     }
@@ -404,7 +404,7 @@ public partial class EinstellungenSeite : Page
             return;
         }
 
-        string weg = einstellungen.Versandart == Versandart.GraphApi
+        string weg = einstellungen.Versandart == Versandart.Graph
             ? string.Format(Texte.Einstellungen_WegGraph, einstellungen.GraphTenantId)
             : $"{einstellungen.SmtpServer}:{einstellungen.SmtpPort}";
         // The test mail goes from the sender address to itself. Its body names the machine and the

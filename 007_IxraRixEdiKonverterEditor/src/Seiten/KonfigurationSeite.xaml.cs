@@ -70,7 +70,7 @@ public partial class KonfigurationSeite : Page
     {
         LadeAuswahllisten();
         LadeListe();
-        ZeigeKonfig(new Konfiguration { Richtung = Richtung.Eingang, PartnerId = partnerId });
+        ZeigeKonfig(new Konfiguration { Richtung = Richtung.Inbound, PartnerId = partnerId });
         Reiter.SelectedIndex = 0;
     }
 
@@ -166,8 +166,8 @@ public partial class KonfigurationSeite : Page
     internal static Brush? Farbe(Laufeintrag? letzter) =>
         Application.Current.TryFindResource(letzter?.Wert switch
         {
-            Rueckgabewert.Erfolg => "SystemFillColorSuccessBrush",
-            Rueckgabewert.KeineDaten => "SystemFillColorCautionBrush",
+            Rueckgabewert.Erfolgreich => "SystemFillColorSuccessBrush",
+            Rueckgabewert.EingabedateiFehlt => "SystemFillColorCautionBrush",
             null => "TextFillColorDisabledBrush",
             _ => "SystemFillColorCriticalBrush",
         }) as Brush ?? Brushes.Gray;
@@ -332,14 +332,14 @@ public partial class KonfigurationSeite : Page
             LogTage = logTage,
             Benachrichtigung = KonfigBenachrichtigung.SelectedItem is Benachrichtigungsart ba ? ba : default,
             Empfaenger = KonfigEmpfaenger.Text.Trim(),
-            Richtung = KonfigRichtung.SelectedItem is Richtung richtung ? richtung : Richtung.Eingang,
+            Richtung = KonfigRichtung.SelectedItem is Richtung richtung ? richtung : Richtung.Inbound,
             PartnerId = partner.Id,
             KonverterName = konverter,
             AbsenderGln = KonfigAbsenderGln.Text.Trim(),
             Eingabedatei = KonfigEingabe.Text.Trim(),
             Ausgabedatei = KonfigAusgabe.Text.Trim(),
             EingabeZeichensatz = KonfigZeichensatz.SelectedItem is Dateizeichensatz z ? z : default,
-            AusgabeZeichensatz = KonfigAusgabeZeichensatz.SelectedItem is Dateizeichensatz a2 ? a2 : Dateizeichensatz.Iso8859_1,
+            AusgabeZeichensatz = KonfigAusgabeZeichensatz.SelectedItem is Dateizeichensatz a2 ? a2 : Dateizeichensatz.Latin1,
             Ausgabeart = KonfigAusgabeart.SelectedItem is Ausgabeart art ? art : default,
         };
         try
@@ -458,11 +458,11 @@ public partial class KonfigurationSeite : Page
             ergebnis.Meldung,
             ergebnis.Wert switch
             {
-                Rueckgabewert.Erfolg => InfoBarSeverity.Success,
-                Rueckgabewert.KeineDaten => InfoBarSeverity.Warning,
+                Rueckgabewert.Erfolgreich => InfoBarSeverity.Success,
+                Rueckgabewert.EingabedateiFehlt => InfoBarSeverity.Warning,
                 _ => InfoBarSeverity.Error,
             },
-            permanent: ergebnis.Wert != Rueckgabewert.Erfolg);
+            permanent: ergebnis.Wert != Rueckgabewert.Erfolgreich);
     }
 
     private void KonfigAbsenderGln_TextChanged(object sender, TextChangedEventArgs e) =>
@@ -506,13 +506,13 @@ public partial class KonfigurationSeite : Page
 
     private void KonfigAusgabeart_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        if (KonfigAusgabeart.SelectedItem is not Ausgabeart.Zugferd)
+        if (KonfigAusgabeart.SelectedItem is not Ausgabeart.ZugferdPdf)
         {
             AusgabeartHinweis.Text = "";
             return;
         }
-        var fehlt = Lizenz.Pruefe(App.Lizenzdatei).Fehlt(Lizenzmodul.PdfA3);
-        // An empty result from Fehlt means the PdfA3 module is licensed.
+        var fehlt = Lizenz.Pruefe(App.Lizenzdatei).Fehlt(Lizenzmodul.Zugferd);
+        // An empty result from Fehlt means the Zugferd module is licensed.
         AusgabeartHinweis.Text = fehlt.Length == 0
             ? Texte.Konfig_ZugferdHinweis
             : Texte.Konfig_ZugferdHinweis + Environment.NewLine + string.Format(Texte.Konfig_ZugferdNichtLizenziert, fehlt);
@@ -716,10 +716,10 @@ public partial class KonfigurationSeite : Page
 
     private void ZeigeBenachrichtigungHinweis()
     {
-        // With nothing selected the default applies. "Keine" disables the recipient field.
+        // With nothing selected the default applies. "Aus" disables the recipient field.
         var art = KonfigBenachrichtigung.SelectedItem is Benachrichtigungsart a ? a : default;
-        KonfigEmpfaenger.IsEnabled = art != Benachrichtigungsart.Keine;
-        if (art == Benachrichtigungsart.Keine)
+        KonfigEmpfaenger.IsEnabled = art != Benachrichtigungsart.Aus;
+        if (art == Benachrichtigungsart.Aus)
         {
             BenachrichtigungHinweis.Text = "";
             return;
@@ -731,7 +731,7 @@ public partial class KonfigurationSeite : Page
             eingerichtet ? "TextFillColorSecondaryBrush" : "SystemFillColorCautionBrush");
         BenachrichtigungHinweis.Text = !eingerichtet
             ? Texte.Partner_SmtpFehlt
-            : art == Benachrichtigungsart.AlleLaeufe
+            : art == Benachrichtigungsart.Immer
                 ? Texte.Partner_BenachrichtigungImmer
                 : Texte.Partner_BenachrichtigungFehler;
     }

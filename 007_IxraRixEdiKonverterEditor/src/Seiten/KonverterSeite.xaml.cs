@@ -939,7 +939,7 @@ public partial class KonverterSeite : Page
             // The file is read again only when its path or last-write time changes.
             if (pfad != _testdateiPfad || stand != _testdateiStand)
             {
-                _testdateiInhalt = Dateizeichen.Lies(pfad);
+                _testdateiInhalt = Dateizeichen.Lies(pfad, Dateizeichensatz.Automatisch);
                 _testdateiPfad = pfad;
                 _testdateiStand = stand;
             }
@@ -970,7 +970,7 @@ public partial class KonverterSeite : Page
         string eingabe;
         try
         {
-            eingabe = Dateizeichen.Lies(TestEingabe.Text);
+            eingabe = Dateizeichen.Lies(TestEingabe.Text, Dateizeichensatz.Automatisch);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
@@ -1037,6 +1037,35 @@ public partial class KonverterSeite : Page
             return;
         }
         MainWindow.Hinweis(Texte.K_TestlaufErfolgreich, string.Format(Texte.K_ZeichenErzeugt, zeichen), InfoBarSeverity.Success);
+    }
+
+    /// <summary>
+    /// Zeigt die Ausgabe des letzten Testlaufs als Muster-PDF: mit Wasserzeichen, ohne angehängte Rechnung.
+    /// </summary>
+    private void ZugferdVorschau_Click(object sender, RoutedEventArgs e)
+    {
+        // The preview is made from the output as produced, before any licence cut.
+        if (string.IsNullOrEmpty(_testergebnis))
+        {
+            MainWindow.Hinweis(Texte.K_ZugferdVorschauNichtMoeglich, Texte.K_ZugferdVorschauKeinTestlauf, InfoBarSeverity.Warning);
+            return;
+        }
+        var ordner = Path.GetTempPath();
+        // Previews of earlier clicks go first; one still open in a viewer stays.
+        RaeumeVorschauenAuf(ordner);
+        try
+        {
+            var pdf = Pdf.ZugferdPdf.Erzeuge(Encoding.UTF8.GetBytes(_testergebnis), muster: true);
+            var datei = Path.Combine(ordner, $"ZUGFeRD-{DateTime.Now:yyyyMMdd-HHmmss}.pdf");
+            File.WriteAllBytes(datei, pdf);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(datei) { UseShellExecute = true });
+            MainWindow.Hinweis(Texte.Konverter_ZugferdVorschau, Texte.K_ZugferdVorschauMuster, InfoBarSeverity.Informational);
+        }
+        catch (Exception ex) when (ex is InvalidOperationException or IOException or UnauthorizedAccessException
+                                       or System.ComponentModel.Win32Exception)
+        {
+            MainWindow.Hinweis(Texte.K_ZugferdVorschauNichtMoeglich, ex.Message, InfoBarSeverity.Error);
+        }
     }
 
     /// <summary>Löscht die Vorschau-PDFs in einem Ordner; gesperrte Dateien bleiben liegen.</summary>
@@ -1726,7 +1755,7 @@ public partial class KonverterSeite : Page
         string eingabe;
         try
         {
-            eingabe = Dateizeichen.Lies(TestEingabe.Text);
+            eingabe = Dateizeichen.Lies(TestEingabe.Text, Dateizeichensatz.Automatisch);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
@@ -1883,7 +1912,7 @@ public partial class KonverterSeite : Page
             text.AppendLine(Texte.T_Ergebnis);
             text.AppendLine(Umbrochen(test.Erwartet));
         }
-        else if (ergebnis.Ausgang == Testausgang.NichtPruefbar)
+        else if (ergebnis.Ausgang == Testausgang.Befunde)
         {
             text.AppendLine("! " + ergebnis.Grund + Texte.T_SieheBefunde);
         }

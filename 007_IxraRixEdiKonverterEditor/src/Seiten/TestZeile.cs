@@ -14,7 +14,7 @@ internal sealed record TestZeile(Regressionstest Test, Testergebnis? Ergebnis, B
     {
         null => "",
         { Bestanden: true } => "✓",
-        { Ausgang: Testausgang.Fehler } => "!",
+        { Ausgang: Testausgang.Befunde } => "!",
         _ => "✗"
     };
 
