@@ -9,7 +9,7 @@ namespace IxraRix.EdiKonverter.Tests.Runtime;
 [Collection("Umgebungsvariable")]
 public class RunnerTests : IDisposable
 {
-    private const string Definition = """
+    internal const string Definition = """
         ::SOURCE-CONF
         :  FORMAT = CSV
         :  RECORD-DELIMITER = X"0A"
