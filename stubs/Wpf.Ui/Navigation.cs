@@ -10,7 +10,7 @@ using Wpf.Ui.Abstractions;
 
 namespace Wpf.Ui.Abstractions
 {
-    /// <summary>Liefert die Seite zu einem Seitentyp.</summary>
+    /// <summary>Gives the page for a page type.</summary>
     public interface INavigationViewPageProvider
     {
         object? GetPage(Type pageType);
@@ -19,13 +19,13 @@ namespace Wpf.Ui.Abstractions
 
 namespace Wpf.Ui.Controls
 {
-    /// <summary>Ein Menüeintrag: sein Inhalt steht im Menü, <see cref="TargetPageType"/> ist die Seite dahinter.</summary>
+    /// <summary>A menu item: its content shows in the menu, <see cref="TargetPageType"/> is the page behind it.</summary>
     public class NavigationViewItem : ListBoxItem
     {
         public Type? TargetPageType { get; set; }
     }
 
-    /// <summary>Links das Menü, rechts die gewählte Seite.</summary>
+    /// <summary>The menu on the left, the chosen page on the right.</summary>
     public class NavigationView : UserControl
     {
         private readonly ListBox _menue = new() { MinWidth = 180, Margin = new Thickness(0, 0, 8, 0), Background = null, BorderThickness = new Thickness(0) };
@@ -35,46 +35,36 @@ namespace Wpf.Ui.Controls
 
         public NavigationView()
         {
-            var raster = new Grid();
-            raster.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            raster.ColumnDefinitions.Add(new ColumnDefinition());
             Grid.SetColumn(_inhalt, 1);
-            raster.Children.Add(_menue);
-            raster.Children.Add(_inhalt);
-            Content = raster;
+            Content = new Grid
+            {
+                ColumnDefinitions = { new ColumnDefinition { Width = GridLength.Auto }, new ColumnDefinition() },
+                Children = { _menue, _inhalt },
+            };
             _menue.ItemsSource = MenuItems;
             _menue.SelectionChanged += (_, _) =>
             {
                 if (!_waehlt && _menue.SelectedItem is NavigationViewItem { TargetPageType: { } typ })
-                {
                     Navigate(typ);
-                }
             };
         }
 
-        /// <summary>Die Menüeinträge (<see cref="NavigationViewItem"/>).</summary>
+        /// <summary>The menu items (<see cref="NavigationViewItem"/>).</summary>
         public IList MenuItems { get; } = new ObservableCollection<object>();
 
         public void SetPageProviderService(INavigationViewPageProvider pageProvider) => _seiten = pageProvider;
 
-        /// <summary>Zeigt die Seite des Typs (vom Seitenanbieter, sonst neu angelegt) und markiert ihren
-        /// Menüeintrag; <paramref name="dataContext"/> wird, wenn angegeben, ihr Datenkontext.</summary>
+        /// <summary>Shows the page of the type (from the page provider, else newly made) and marks its menu
+        /// item; <paramref name="dataContext"/>, if given, becomes its data context.</summary>
         public bool Navigate(Type pageType, object? dataContext = null)
         {
-            var seite = _seiten is null ? Activator.CreateInstance(pageType) : _seiten.GetPage(pageType);
-            if (seite is null)
-            {
+            if ((_seiten is null ? Activator.CreateInstance(pageType) : _seiten.GetPage(pageType)) is not { } seite)
                 return false;
-            }
             if (dataContext is not null && seite is FrameworkElement element)
-            {
                 element.DataContext = dataContext;
-            }
-            // Der Rahmen gibt die Schriftfarbe nicht an die Seite weiter.
+            // The frame does not pass the text colour on to its page.
             if (seite is Page blatt && blatt.ReadLocalValue(Page.ForegroundProperty) == DependencyProperty.UnsetValue)
-            {
                 blatt.SetResourceReference(Page.ForegroundProperty, "TextFillColorPrimaryBrush");
-            }
             _waehlt = true;
             _menue.SelectedItem = MenuItems.OfType<NavigationViewItem>().FirstOrDefault(e => e.TargetPageType == pageType);
             _waehlt = false;
@@ -82,8 +72,8 @@ namespace Wpf.Ui.Controls
         }
     }
 
-    /// <summary>Der Rahmen der Seiten; mit <see cref="IsDynamicScrollViewerEnabledProperty"/> rollt er
-    /// die Seite selbst, ohne gibt er ihr nur die eigene Höhe.</summary>
+    /// <summary>The pages' frame; with <see cref="IsDynamicScrollViewerEnabled"/> it scrolls the page
+    /// itself, without it gives the page its own height.</summary>
     public class NavigationViewContentPresenter : Frame
     {
         public static readonly DependencyProperty IsDynamicScrollViewerEnabledProperty = DependencyProperty.Register(
@@ -97,13 +87,11 @@ namespace Wpf.Ui.Controls
             Template = Vorlage;
             NavigationUIVisibility = NavigationUIVisibility.Hidden;
             JournalOwnership = JournalOwnership.OwnsJournal;
-            // Kein Zurück: die Seiten bleiben beim Seitenanbieter, das Journal wächst nicht.
+            // No going back: the pages stay with the page provider, the journal does not grow.
             Navigated += (_, _) =>
             {
                 while (CanGoBack)
-                {
                     RemoveBackEntry();
-                }
             };
         }
 
@@ -122,9 +110,7 @@ namespace Wpf.Ui.Controls
         private void SetzeRollen()
         {
             if (GetTemplateChild("Rollen") is ScrollViewer rollen)
-            {
                 rollen.VerticalScrollBarVisibility = IsDynamicScrollViewerEnabled ? ScrollBarVisibility.Auto : ScrollBarVisibility.Disabled;
-            }
         }
 
         private static ControlTemplate BaueVorlage()

@@ -11,14 +11,10 @@ using System.Windows.Media;
 
 namespace Wpf.Ui.Controls;
 
-/// <summary>Hintergrund eines Fensters; WPF zeichnet ihn als ApplicationBackgroundBrush.</summary>
-public enum WindowBackdropType
-{
-    None,
-    Mica,
-}
+/// <summary>A window's backdrop; WPF draws it as ApplicationBackgroundBrush.</summary>
+public enum WindowBackdropType { None, Mica }
 
-/// <summary>Ein Fenster in den Farben des Schemas.</summary>
+/// <summary>A window in the theme's colours.</summary>
 public class FluentWindow : Window
 {
     public FluentWindow()
@@ -28,14 +24,9 @@ public class FluentWindow : Window
     }
 }
 
-public enum ControlAppearance
-{
-    Secondary,
-    Primary,
-    Danger,
-}
+public enum ControlAppearance { Secondary, Primary, Danger }
 
-/// <summary>Eine Schaltfläche mit Erscheinung (Farbe) und Symbol vor dem Inhalt.</summary>
+/// <summary>A button with an appearance (colour, see ControlsDictionary) and an icon before its content.</summary>
 public class Button : System.Windows.Controls.Button
 {
     public static readonly DependencyProperty AppearanceProperty = DependencyProperty.Register(
@@ -44,20 +35,12 @@ public class Button : System.Windows.Controls.Button
     public static readonly DependencyProperty IconProperty = DependencyProperty.Register(
         nameof(Icon), typeof(object), typeof(Button), new PropertyMetadata(null));
 
-    /// <summary>Symbol und Inhalt nebeneinander; ohne Inhalt bleibt das Symbol allein.</summary>
+    /// <summary>Icon and content side by side; without content the icon stands alone.</summary>
     internal static readonly DataTemplate SymbolUndInhalt = BaueVorlage();
 
-    public ControlAppearance Appearance
-    {
-        get => (ControlAppearance)GetValue(AppearanceProperty);
-        set => SetValue(AppearanceProperty, value);
-    }
+    public ControlAppearance Appearance { get => (ControlAppearance)GetValue(AppearanceProperty); set => SetValue(AppearanceProperty, value); }
 
-    public object? Icon
-    {
-        get => GetValue(IconProperty);
-        set => SetValue(IconProperty, value);
-    }
+    public object? Icon { get => GetValue(IconProperty); set => SetValue(IconProperty, value); }
 
     private static DataTemplate BaueVorlage()
     {
@@ -76,30 +59,17 @@ public class Button : System.Windows.Controls.Button
     }
 }
 
-/// <summary>Die Symbole, die der Editor zeigt, als Zeichen der Windows-Symbolschrift.</summary>
-public enum SymbolRegular
-{
-    Save24 = 0xE74E,
-    CheckmarkCircle24 = 0xE930,
-    Play24 = 0xE768,
-    Bug24 = 0xEBE8,
-    FolderOpen24 = 0xE838,
-}
+/// <summary>The icons the editor shows, as characters of the Windows symbol font.</summary>
+public enum SymbolRegular { Save24 = 0xE74E, CheckmarkCircle24 = 0xE930, Play24 = 0xE768, Bug24 = 0xEBE8, FolderOpen24 = 0xE838 }
 
-/// <summary><c>{ui:SymbolIcon Save24}</c>: das Symbol als Textblock in der Symbolschrift.</summary>
+/// <summary><c>{ui:SymbolIcon Save24}</c>: the icon as a text block in the symbol font.</summary>
 [MarkupExtensionReturnType(typeof(TextBlock))]
-public class SymbolIconExtension : MarkupExtension
+public class SymbolIconExtension(SymbolRegular symbol) : MarkupExtension
 {
-    private static readonly FontFamily Symbolschrift = new("Segoe Fluent Icons, Segoe MDL2 Assets");
-
-    public SymbolIconExtension()
-    {
-    }
-
-    public SymbolIconExtension(SymbolRegular symbol) => Symbol = symbol;
+    internal static readonly FontFamily Symbolschrift = new("Segoe Fluent Icons, Segoe MDL2 Assets");
 
     [ConstructorArgument("symbol")]
-    public SymbolRegular Symbol { get; set; }
+    public SymbolRegular Symbol { get; set; } = symbol;
 
     public override object ProvideValue(IServiceProvider serviceProvider) => new TextBlock
     {
@@ -111,14 +81,11 @@ public class SymbolIconExtension : MarkupExtension
     };
 }
 
-/// <summary>Ein Textfeld, das leer seinen <see cref="PlaceholderText"/> zeigt.</summary>
+/// <summary>A text box that shows its <see cref="PlaceholderText"/> while empty.</summary>
 public class TextBox : System.Windows.Controls.TextBox
 {
-    public static readonly DependencyProperty PlaceholderTextProperty = DependencyProperty.Register(
-        nameof(PlaceholderText), typeof(string), typeof(TextBox),
-        new PropertyMetadata("", (d, _) => ((TextBox)d)._platzhalter.InvalidateVisual()));
-
     private readonly Platzhalter _platzhalter;
+    private string _platzhaltertext = "";
 
     public TextBox()
     {
@@ -126,14 +93,10 @@ public class TextBox : System.Windows.Controls.TextBox
         TextChanged += (_, _) => _platzhalter.InvalidateVisual();
     }
 
-    public string PlaceholderText
-    {
-        get => (string)GetValue(PlaceholderTextProperty);
-        set => SetValue(PlaceholderTextProperty, value);
-    }
+    public string PlaceholderText { get => _platzhaltertext; set { _platzhaltertext = value ?? ""; _platzhalter.InvalidateVisual(); } }
 }
 
-/// <summary>Ein Kennwortfeld (WPF-PasswordBox), das leer seinen <see cref="PlaceholderText"/> zeigt.</summary>
+/// <summary>A password box (WPF's) that shows its <see cref="PlaceholderText"/> while empty.</summary>
 public class PasswordBox : UserControl
 {
     private readonly System.Windows.Controls.PasswordBox _feld = new();
@@ -147,24 +110,12 @@ public class PasswordBox : UserControl
         _feld.PasswordChanged += (_, _) => _platzhalter.InvalidateVisual();
     }
 
-    public string Password
-    {
-        get => _feld.Password;
-        set => _feld.Password = value;
-    }
+    public string Password { get => _feld.Password; set => _feld.Password = value; }
 
-    public string PlaceholderText
-    {
-        get => _platzhaltertext;
-        set
-        {
-            _platzhaltertext = value ?? "";
-            _platzhalter.InvalidateVisual();
-        }
-    }
+    public string PlaceholderText { get => _platzhaltertext; set { _platzhaltertext = value ?? ""; _platzhalter.InvalidateVisual(); } }
 }
 
-/// <summary>Zeichnet über ein leeres Eingabefeld grau dessen Platzhaltertext.</summary>
+/// <summary>Draws an empty input field's placeholder text in grey over it.</summary>
 internal sealed class Platzhalter : Adorner
 {
     private readonly Control _feld;
@@ -173,111 +124,78 @@ internal sealed class Platzhalter : Adorner
 
     public Platzhalter(Control feld, Func<string> text, Func<bool> leer) : base(feld)
     {
-        _feld = feld;
-        _text = text;
-        _leer = leer;
+        (_feld, _text, _leer) = (feld, text, leer);
         IsHitTestVisible = false;
         feld.Loaded += (_, _) =>
         {
             if (AdornerLayer.GetAdornerLayer(feld) is { } schicht && schicht.GetAdorners(feld)?.Contains(this) != true)
-            {
                 schicht.Add(this);
-            }
         };
         feld.Unloaded += (_, _) => AdornerLayer.GetAdornerLayer(feld)?.Remove(this);
-        // Eine Schicht zeichnet auch über ausgeblendete Felder.
+        // An adorner layer draws over hidden fields too.
         feld.IsVisibleChanged += (_, _) => Visibility = feld.IsVisible ? Visibility.Visible : Visibility.Collapsed;
     }
 
     protected override void OnRender(DrawingContext drawingContext)
     {
-        var text = _text();
-        if (text.Length == 0 || !_leer())
-        {
+        if (_text() is not { Length: > 0 } text || !_leer())
             return;
-        }
         var pinsel = _feld.TryFindResource("TextFillColorDisabledBrush") as Brush ?? Brushes.Gray;
         var schrift = new FormattedText(text, CultureInfo.CurrentUICulture, _feld.FlowDirection,
             new Typeface(_feld.FontFamily, _feld.FontStyle, _feld.FontWeight, _feld.FontStretch), _feld.FontSize, pinsel,
             VisualTreeHelper.GetDpi(this).PixelsPerDip)
         { MaxTextWidth = Math.Max(1, _feld.ActualWidth - 8), MaxLineCount = 1, Trimming = TextTrimming.CharacterEllipsis };
-        var links = _feld.BorderThickness.Left + _feld.Padding.Left + 3;
-        drawingContext.DrawText(schrift, new Point(links, Math.Max(0, (_feld.ActualHeight - schrift.Height) / 2)));
+        drawingContext.DrawText(schrift, new Point(_feld.BorderThickness.Left + _feld.Padding.Left + 3, Math.Max(0, (_feld.ActualHeight - schrift.Height) / 2)));
     }
 }
 
-/// <summary>Eine Karte: ein gerahmter, gefüllter Bereich.</summary>
-public class Card : Border
-{
-}
+/// <summary>A card: a framed, filled area (look in ControlsDictionary).</summary>
+public class Card : Border;
 
-/// <summary>Eine anklickbare Karte.</summary>
-public class CardAction : System.Windows.Controls.Button
-{
-}
+/// <summary>A clickable card (look in ControlsDictionary).</summary>
+public class CardAction : System.Windows.Controls.Button;
 
-public enum InfoBarSeverity
-{
-    Informational,
-    Success,
-    Warning,
-    Error,
-}
+public enum InfoBarSeverity { Informational, Success, Warning, Error }
 
-/// <summary>Ein Hinweisfeld: Symbol und Farbe nach <see cref="Severity"/>, Titel, Meldung und, wenn
-/// <see cref="IsClosable"/>, eine Schließen-Schaltfläche. Sichtbar nur, solange <see cref="IsOpen"/>.</summary>
+/// <summary>A message bar: icon and colour by <see cref="Severity"/>, title, message and, if
+/// <see cref="IsClosable"/>, a close button. Visible only while <see cref="IsOpen"/>.</summary>
 public class InfoBar : UserControl
 {
-    public static readonly DependencyProperty TitleProperty = Eigenschaft(nameof(Title), "");
-    public static readonly DependencyProperty MessageProperty = Eigenschaft(nameof(Message), "");
-    public static readonly DependencyProperty SeverityProperty = Eigenschaft(nameof(Severity), InfoBarSeverity.Informational);
-    public static readonly DependencyProperty IsOpenProperty = Eigenschaft(nameof(IsOpen), false);
-    public static readonly DependencyProperty IsClosableProperty = Eigenschaft(nameof(IsClosable), true);
-
-    private static readonly FontFamily Symbolschrift = new("Segoe Fluent Icons, Segoe MDL2 Assets");
-
-    private readonly TextBlock _symbol = new() { FontFamily = Symbolschrift, FontSize = 16, Margin = new Thickness(0, 1, 10, 0) };
+    private readonly TextBlock _symbol = new() { FontFamily = SymbolIconExtension.Symbolschrift, FontSize = 16, Margin = new Thickness(0, 1, 10, 0) };
     private readonly TextBlock _titel = new() { FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 8, 0), TextWrapping = TextWrapping.Wrap };
     private readonly TextBlock _meldung = new() { TextWrapping = TextWrapping.Wrap };
     private readonly System.Windows.Controls.Button _schliessen = new() { Content = "\u2715", Padding = new Thickness(6, 0, 6, 0), Margin = new Thickness(8, 0, 0, 0), VerticalAlignment = VerticalAlignment.Top };
+    private InfoBarSeverity _art;
+    private bool _offen, _schliessbar = true;
 
     public InfoBar()
     {
         BorderThickness = new Thickness(1);
         Padding = new Thickness(12, 8, 12, 8);
         SetResourceReference(BackgroundProperty, "CardBackgroundFillColorDefaultBrush");
-        var zeile = new DockPanel();
         DockPanel.SetDock(_symbol, Dock.Left);
         DockPanel.SetDock(_schliessen, Dock.Right);
-        zeile.Children.Add(_symbol);
-        zeile.Children.Add(_schliessen);
-        zeile.Children.Add(new WrapPanel { Children = { _titel, _meldung } });
-        Content = zeile;
+        Content = new DockPanel { Children = { _symbol, _schliessen, new WrapPanel { Children = { _titel, _meldung } } } };
         _schliessen.Click += (_, _) => IsOpen = false;
         Zeige();
     }
 
-    public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
+    public string Title { get => _titel.Text; set => _titel.Text = value; }
 
-    public string Message { get => (string)GetValue(MessageProperty); set => SetValue(MessageProperty, value); }
+    public string Message { get => _meldung.Text; set { _meldung.Text = value; Zeige(); } }
 
-    public InfoBarSeverity Severity { get => (InfoBarSeverity)GetValue(SeverityProperty); set => SetValue(SeverityProperty, value); }
+    public InfoBarSeverity Severity { get => _art; set { _art = value; Zeige(); } }
 
-    public bool IsOpen { get => (bool)GetValue(IsOpenProperty); set => SetValue(IsOpenProperty, value); }
+    public bool IsOpen { get => _offen; set { _offen = value; Zeige(); } }
 
-    public bool IsClosable { get => (bool)GetValue(IsClosableProperty); set => SetValue(IsClosableProperty, value); }
-
-    private static DependencyProperty Eigenschaft(string name, object vorgabe) => DependencyProperty.Register(
-        name, vorgabe.GetType(), typeof(InfoBar), new PropertyMetadata(vorgabe, (d, _) => ((InfoBar)d).Zeige()));
+    public bool IsClosable { get => _schliessbar; set { _schliessbar = value; Zeige(); } }
 
     private void Zeige()
     {
-        Visibility = IsOpen ? Visibility.Visible : Visibility.Collapsed;
-        _titel.Text = Title;
-        _meldung.Text = Message;
-        _meldung.Visibility = string.IsNullOrEmpty(Message) ? Visibility.Collapsed : Visibility.Visible;
-        _schliessen.Visibility = IsClosable ? Visibility.Visible : Visibility.Collapsed;
-        var (zeichen, farbe) = Severity switch
+        Visibility = _offen ? Visibility.Visible : Visibility.Collapsed;
+        _meldung.Visibility = string.IsNullOrEmpty(_meldung.Text) ? Visibility.Collapsed : Visibility.Visible;
+        _schliessen.Visibility = _schliessbar ? Visibility.Visible : Visibility.Collapsed;
+        var (zeichen, farbe) = _art switch
         {
             InfoBarSeverity.Success => ('\uE930', "SystemFillColorSuccessBrush"),
             InfoBarSeverity.Warning => ('\uE7BA', "SystemFillColorCautionBrush"),

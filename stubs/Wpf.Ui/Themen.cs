@@ -14,10 +14,9 @@ using Wpf.Ui.Controls;
 
 namespace Wpf.Ui;
 
-/// <summary>Die Pinsel des Farbschemas; <see cref="Theme"/> tauscht sie alle aus.</summary>
+/// <summary>The theme's brushes; setting <see cref="Theme"/> replaces them all.</summary>
 public class ThemesDictionary : ResourceDictionary
 {
-    // Schlüssel, hell, dunkel.
     private static readonly (string Schluessel, string Hell, string Dunkel)[] Farben =
     [
         ("ApplicationBackgroundBrush", "#F3F3F3", "#202020"),
@@ -41,7 +40,7 @@ public class ThemesDictionary : ResourceDictionary
 
     public ThemesDictionary() => Theme = ApplicationTheme.Light;
 
-    /// <summary>Hell gibt die hellen Pinsel, alles andere die dunklen.</summary>
+    /// <summary>Light gives the light brushes, any other theme the dark ones.</summary>
     public ApplicationTheme Theme
     {
         get => _theme;
@@ -58,13 +57,12 @@ public class ThemesDictionary : ResourceDictionary
     }
 }
 
-/// <summary>Die Stile der Ersatz-Steuerelemente, in den Farben von <see cref="ThemesDictionary"/>.</summary>
+/// <summary>Implicit styles of the stand-in controls, in the brushes of <see cref="ThemesDictionary"/>.</summary>
 public class ControlsDictionary : ResourceDictionary
 {
     public ControlsDictionary()
     {
-        var knopf = new Style(typeof(Controls.Button));
-        knopf.Setters.Add(new Setter(ContentControl.ContentTemplateProperty, Controls.Button.SymbolUndInhalt));
+        var knopf = Stil(typeof(Controls.Button), (ContentControl.ContentTemplateProperty, Controls.Button.SymbolUndInhalt));
         foreach (var (art, flaeche) in new[] { (ControlAppearance.Primary, "AccentFillColorDefaultBrush"), (ControlAppearance.Danger, "SystemFillColorCriticalBrush") })
         {
             var ausloeser = new Trigger { Property = Controls.Button.AppearanceProperty, Value = art };
@@ -72,22 +70,21 @@ public class ControlsDictionary : ResourceDictionary
             ausloeser.Setters.Add(new Setter(Control.ForegroundProperty, new DynamicResourceExtension("TextOnAccentFillColorPrimaryBrush")));
             knopf.Triggers.Add(ausloeser);
         }
-        Add(typeof(Controls.Button), knopf);
+        Stil(typeof(Card), (Border.BackgroundProperty, new DynamicResourceExtension("CardBackgroundFillColorDefaultBrush")),
+            (Border.BorderBrushProperty, new DynamicResourceExtension("CardStrokeColorDefaultBrush")),
+            (Border.BorderThicknessProperty, new Thickness(1)), (Border.CornerRadiusProperty, new CornerRadius(8)), (Border.PaddingProperty, new Thickness(16)));
+        Stil(typeof(CardAction), (Control.BackgroundProperty, new DynamicResourceExtension("CardBackgroundFillColorDefaultBrush")),
+            (Control.BorderBrushProperty, new DynamicResourceExtension("CardStrokeColorDefaultBrush")),
+            (Control.ForegroundProperty, new DynamicResourceExtension("TextFillColorPrimaryBrush")),
+            (Control.PaddingProperty, new Thickness(12)), (Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch));
+    }
 
-        var karte = new Style(typeof(Card));
-        karte.Setters.Add(new Setter(Border.BackgroundProperty, new DynamicResourceExtension("CardBackgroundFillColorDefaultBrush")));
-        karte.Setters.Add(new Setter(Border.BorderBrushProperty, new DynamicResourceExtension("CardStrokeColorDefaultBrush")));
-        karte.Setters.Add(new Setter(Border.BorderThicknessProperty, new Thickness(1)));
-        karte.Setters.Add(new Setter(Border.CornerRadiusProperty, new CornerRadius(8)));
-        karte.Setters.Add(new Setter(Border.PaddingProperty, new Thickness(16)));
-        Add(typeof(Card), karte);
-
-        var aktion = new Style(typeof(CardAction));
-        aktion.Setters.Add(new Setter(Control.BackgroundProperty, new DynamicResourceExtension("CardBackgroundFillColorDefaultBrush")));
-        aktion.Setters.Add(new Setter(Control.BorderBrushProperty, new DynamicResourceExtension("CardStrokeColorDefaultBrush")));
-        aktion.Setters.Add(new Setter(Control.ForegroundProperty, new DynamicResourceExtension("TextFillColorPrimaryBrush")));
-        aktion.Setters.Add(new Setter(Control.PaddingProperty, new Thickness(12)));
-        aktion.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch));
-        Add(typeof(CardAction), aktion);
+    private Style Stil(Type typ, params (DependencyProperty Eigenschaft, object Wert)[] werte)
+    {
+        var stil = new Style(typ);
+        foreach (var (eigenschaft, wert) in werte)
+            stil.Setters.Add(new Setter(eigenschaft, wert));
+        Add(typ, stil);
+        return stil;
     }
 }

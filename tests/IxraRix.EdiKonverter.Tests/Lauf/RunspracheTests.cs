@@ -6,13 +6,14 @@ namespace IxraRix.EdiKonverter.Tests.Lauf;
 public class RunspracheTests
 {
     /// <summary>Kopf und Positionen als CSV; die Positionen gehen über eine Tabelle erst am Ende hinaus.</summary>
-    internal const string Kopf = """
+    private const string Kopf = """
         ::GLOBAL-CONF
         :  CONST ~~KUNDE = "K1"
         :  TEMPLATE ~~NL FIELD.NL.X1 = X"0A"
         :  CHAR-LIST.UMLAUTE = "Ä","Ö"
         :  CHAR-LIST.ERSATZ = "AE","OE"
         :  CHAR-LIST.LEER = " "
+        :  CHAR-LIST.ZIFFERN = "0" - "9"
         ::SOURCE-CONF
         :  FORMAT = CSV
         :  RECORD-DELIMITER = X"0A"
@@ -64,12 +65,13 @@ public class RunspracheTests
         :     OR P-NAME = "Kiwi"
         :        INSERT POSTEN
         :     ELSE
-        :        WARNING ("{P-NAME} ohne Menge")
+        :        WARNING ("{P-NAME} übergangen")
         :     END-IF
         :  END-IF
         ::END-CONF
         :  WHILE NEXT POSTEN
-        :     INC (NR)
+        :     INC (NUMMER)
+        :     NR = NUMMER
         :     NAME = P-NAME
         :     LAENGE = LEN (P-NAME)
         :     KURZ = SUBSTRING (2, 3, P-NAME)
@@ -82,11 +84,13 @@ public class RunspracheTests
         :  HEUTE = DATE (CCYYMMDD)
         :  DATUM = FORMAT-DATE (HEUTE, "DD.MM.CCYY")
         :  ZEIT = TIME ("HH:MM")
-        :  KENNUNG = CONCAT ~~KUNDE "-" NR "/" I
+        :  DATEI = CONCAT ~~KUNDE "-" NUMMER "/" I
+        :  KENNUNG = DATEI
         :  WRITE SUMME
-        :  CHANGE TARGET-FILE = "rest_{NR}.txt"
+        :  CHANGE TARGET-FILE = DATEI
+        :  NAME = "Ende"
         :  WRITE POS
-        :  ERROR ("{NR} Positionen")
+        :  ERROR ("{NUMMER} Positionen")
         """;
 
     [Fact]
@@ -95,14 +99,35 @@ public class RunspracheTests
         var ergebnis = Probelauf.Fuehre(Definition, "K;4012345000009;Äpfel Öl\nP;Apfel;3\nP;Birne;12\nP;Kiwi;0\n",
             jetzt: new DateTime(2024, 3, 5, 14, 7, 9));
 
-        Assert.Null(ergebnis.Fehler);
-        Assert.Empty(ergebnis.Befunde);
-        Assert.Equal("""
-            40123450000099AEpfelOEl
-            01Apfel05ppf
-            02Kiwi 04iwi
-            115  06005.03.202414:07K1-02/4
+        Assert.Equal((null, 0), (ergebnis.Fehler, ergebnis.Befunde.Count));
+        Assert.Equal("40123450000099AEpfelOEl\n01Apfel05pfe\n02Kiwi 04iwi\n115001205.03.202414:07K1-2/4\n", ergebnis.Ausgabe);
+        Assert.Equal(("K1-2_4", "00Ende 00   \n"), (ergebnis.Zusatz!.Name, ergebnis.Zusatz.Ausgabe));
+        Assert.Equal(["Birne übergangen"], ergebnis.Warnungen);
+        // ERROR lässt die Ausgabe stehen, der Lauf gilt aber als gescheitert.
+        Assert.Equal(["2 Positionen"], ergebnis.Anwenderfehler);
+        Assert.False(ergebnis.Erfolgreich);
+    }
 
-            """.ReplaceLineEndings("\n"), ergebnis.Ausgabe);
+    [Theory]
+    [InlineData("CHANGE TARGET-FILE = OHNE", "der Name der Zieldatei ist leer")]
+    [InlineData("FOR (I = 1; I > 0; I++)\n:  END-FOR", "endet nicht nach 100000 Durchläufen")]
+    [InlineData("TEXT = CALCULATE 4 / 0", "Division durch null")]
+    [InlineData("TEXT = CALCULATE 4 + WAS", "'WAS' ist weder Zahl noch Feld")]
+    [InlineData("TEXT = CALCULATE (1 + 2", "schließende Klammer fehlt")]
+    [InlineData("TEXT = CALCULATE 1 2", "unerwartet '2'")]
+    [InlineData("TEXT = CALCULATE 1 +", "endet zu früh")]
+    [InlineData("TEXT = DATE (WWW)", "Datumsformat WWW")]
+    [InlineData("TEXT = FORMAT-DATE (TEXT, \"DD.MM.CCYY\")", "„abc“ ist kein Datum")]
+    [InlineData("TEXT = TRANSLATE FEHLT TO ERSATZ", "Zeichenliste FEHLT")]
+    [InlineData("TEXT = TRANSLATE UMLAUTE TO ZIFFERN", "verschieden lang")]
+    [InlineData("WRITE NIX", "WRITE NIX")]
+    [InlineData("IF TEXT\n:  END-IF", "Bedingung 'TEXT'")]
+    [InlineData("TEXT = WAS", "TEXT = WAS")]
+    public void Laufzeitfehler_brechen_den_Lauf_mit_ihrer_Meldung_ab(string zeile, string meldung)
+    {
+        var ergebnis = Probelauf.Fuehre(Kopf + "\n::END-CONF\n:  OHNE = \"\"\n:  TEXT = \"abc\"\n:  " + zeile, "K;1\n");
+
+        Assert.Equal((null, 0), (ergebnis.Ausgabe, ergebnis.Befunde.Count));
+        Assert.Contains(meldung, ergebnis.Fehler);
     }
 }
