@@ -11,22 +11,7 @@ namespace IxraRix.EdiKonverter.Tests.Unbeaufsichtigt;
 public abstract class Laufplatz : IDisposable
 {
     /// <summary>CSV mit Artikel und Name nach fester Länge.</summary>
-    protected const string Csv = """
-        ::SOURCE-CONF
-        :  FORMAT = CSV
-        :  RECORD-DELIMITER = X"0A"
-        :  FIELD-DELIMITER = ";"
-        :  RECORD.S-SATZ
-        :     FIELD.S-ART.X3
-        ::TARGET-CONF
-        :  RECORD.ZEILE
-        :     FIELD.ART.X3
-        :     FIELD.NAME.X10
-        ::RUN-CONF
-        :  ART = S-ART
-        :  NAME = GET_VALUE (2)
-        :  WRITE ZEILE
-        """;
+    protected const string Csv = Runtime.RunnerTests.Definition;
 
     /// <summary>Der Beginn jedes Laufs.</summary>
     protected static readonly DateTime Jetzt = new(2026, 5, 4, 10, 30, 0);
