@@ -65,7 +65,7 @@ public sealed class Quellformat
         IEnumerable<string> saetze = Satztrenner switch
         {
             // ohne Satztrenner ist jede Zeile ein Satz
-            "" => eingabe.Split('\n'),
+            "" => eingabe.Replace("\r\n", "\n").Split('\n'),
             // CRLF ist ein Trennzeichen – sonst bliebe auf jedem Satz ein CR stehen
             "\r\n" => eingabe.Replace("\r\n", "\n").Split('\n'),
             _ => Zerlege(eingabe, Satztrenner)

@@ -108,4 +108,35 @@ public class ProbelaufTests
         Assert.Equal("BY40123450000094099999000001\n", ausgabe[..Lizenzbedarf.Ausschnitt(ausgabe)]);
         Assert.Equal("", Lizenzbedarf.FehltImProbelauf(mitEdifact, Definition, Eingabe, ausgabe));
     }
+
+    [Fact]
+    public void Zeilenende_CRLF_gibt_dieselbe_Ausgabe_wie_LF()
+    {
+        const string definition = """
+            ::SOURCE-CONF
+            :  FORMAT = CSV
+            :  FIELD-DELIMITER = ";"
+            :  RECORD.S
+            :     FIELD.S-ART.X3
+            ::TARGET-CONF
+            :  RECORD.KOPF
+            :     FIELD.ART.X2
+            :     FIELD.NR.X10
+            :     FIELD.NAME.X20
+            ::RUN-CONF
+            :  IF S-ART = "KOP"
+            :     ART = "HK"
+            :     NR = GET_VALUE (2)
+            :     NAME = GET_VALUE (3)
+            :     WRITE KOPF
+            :  END-IF
+            """;
+        const string eingabe = "KOP;B-1001;Kunde Alpha\nPOS;ART-7;12\nPOS;ART-9;3\n";
+
+        var lf = Probelauf.Fuehre(definition, eingabe, Partner);
+        var crlf = Probelauf.Fuehre(definition, eingabe.Replace("\n", "\r\n"), Partner);
+
+        Assert.StartsWith("HKB-1001    Kunde Alpha         ", lf.Ausgabe);
+        Assert.Equal(lf.Ausgabe, crlf.Ausgabe);
+    }
 }
