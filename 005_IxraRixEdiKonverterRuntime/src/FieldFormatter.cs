@@ -108,7 +108,7 @@ public static class FieldFormatter
             return Unverstanden(field, wert, record);
 
         var (ganz, dez, negativ) = Zerlege(zahl, field.Decimals);
-        // With TrimMargins, 12.50 becomes 12.5; if all decimals are zero, the separator is left
+        // With Variable, 12.50 becomes 12.5; if all decimals are zero, the separator is left
         // out.
         if (field.Attribute == FieldAttribute.Variable)
             dez = dez.TrimEnd('0');
@@ -140,7 +140,7 @@ public static class FieldFormatter
         if (field.Length <= 0)
             return text;
 
-        // PadRight also aligns decimal fields to the left.
+        // LeftAligned also aligns decimal fields to the left.
         return rechtsbuendig && field.Attribute != FieldAttribute.LeftAligned
             ? text.PadLeft(field.Length, ' ')
             : text.PadRight(field.Length, ' ');

@@ -15,7 +15,7 @@ public sealed class Mailweiche : IMailversand
 
     public void Sende(GlobaleKonfiguration einstellungen, Mail mail)
     {
-        // Every Versandart other than MicrosoftGraph goes through SMTP.
+        // Every Versandart other than Graph goes through SMTP.
         var ziel = einstellungen.Versandart == Versandart.Graph ? _graph : _smtp;
         ziel.Sende(einstellungen, mail);
     }

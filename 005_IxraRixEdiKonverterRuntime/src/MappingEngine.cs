@@ -402,7 +402,7 @@ public class MappingEngine
         foreach (var feld in definition.Fields.Where(f => f.Zielweg.Length > 0))
         {
             string inhalt = RunExecutor.Text(exec.GetVar(feld.Name));
-            // The emptiness test formats with the field's own attribute. A skipped Required field
+            // The emptiness test formats with the field's own attribute. A skipped OnlyIfFilled field
             // writes neither its element nor its fixed attributes.
             if (feld.Attribute == FieldAttribute.OnlyIfFilled && Formatiert(feld).Length == 0)
             {

@@ -2,7 +2,6 @@ namespace IxraRix.EdiKonverter.Edifact.Directories;
 
 /// <summary>
 /// Ein Eintrag einer Nachrichtenart oder einer Segmentgruppe.
-/// An entry of a message type or of one of its segment groups.
 /// Der Form <c>SGn</c> wird eine Segmentgruppe, jeder andere Tag verweist auf ein Segment.
 /// </summary>
 public sealed class MessageEntry
