@@ -166,7 +166,10 @@ public sealed class Rechnungsdaten
             Text(anschrift, "PostcodeCode"),
             Text(anschrift, "CityName"),
             Text(anschrift, "CountryID"),
-            Text(partei, "SpecifiedTaxRegistration", "ID"),
+            Kinder(partei, "SpecifiedTaxRegistration")
+                .Select(r => Kind(r, "ID"))
+                .FirstOrDefault(id => id?.Attribute("schemeID")?.Value.Trim() == "VA")?.Value.Trim()
+                ?? Text(partei, "SpecifiedTaxRegistration", "ID"),
             Text(partei, "GlobalID"));
     }
 

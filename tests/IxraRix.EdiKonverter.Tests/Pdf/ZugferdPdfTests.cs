@@ -158,6 +158,10 @@ public class ZugferdPdfTests
         Assert.Equal(["LS-1", "LS-2"], daten.Lieferscheine);
         Assert.Equal("DE123456789", daten.Verkaeufer.UstId);
         Assert.Equal("", daten.Kaeufer.Gln);
+        // Steht die Steuernummer (FC) vor der USt-IdNr. (VA), gilt trotzdem die USt-IdNr.
+        string steuernummerZuerst = Encoding.UTF8.GetString(Rechnung()).Replace("<ram:SpecifiedTaxRegistration>",
+            "<ram:SpecifiedTaxRegistration><ram:ID schemeID=\"FC\">201/113/40209</ram:ID></ram:SpecifiedTaxRegistration><ram:SpecifiedTaxRegistration>");
+        Assert.Equal("DE123456789", Rechnungsdaten.Lies(Encoding.UTF8.GetBytes(steuernummerZuerst)).Verkaeufer.UstId);
 
         Rechnungsposition p = daten.Positionen[0];
         Assert.Equal((400m, "C62", 2.25m, 2.5m, 0.25m), (p.Menge, p.Einheit, p.Preis, p.Bruttopreis, p.Preisnachlass));
