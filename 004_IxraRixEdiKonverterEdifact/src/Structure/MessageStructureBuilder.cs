@@ -163,6 +163,11 @@ public class MessageStructureBuilder
         {
             if (segment.Tag == "UNH")
             {
+                if (current is { Count: > 0 })
+                {
+                    yield return current;
+                }
+
                 current = [];
             }
 

@@ -67,6 +67,20 @@ public class NachrichtenpruefungTests
     }
 
     [Fact]
+    public void Nachricht_ohne_UNT_vor_der_naechsten_wird_gemeldet()
+    {
+        var zweite = Bestellung[Bestellung.IndexOf("UNH")..Bestellung.IndexOf("UNZ")]
+            .Replace("UNH+1+", "UNH+2+").Replace("UNT+13+1'", "UNT+13+2'");
+        var text = Bestellung.Replace("UNT+13+1'", zweite);
+
+        var nachrichten = new MessageStructureBuilder(Verzeichnisse.Fuer("01B")).BuildAll(new EdifactReader().Read(text));
+
+        Assert.Equal(["1", "2"], nachrichten.Select(n => n.Reference));
+        Assert.Contains(nachrichten[0].Findings, f => f.Contains("UNT"));
+        Assert.Empty(nachrichten[1].Findings);
+    }
+
+    [Fact]
     public void Codeliste_nimmt_Code_hinter_dem_letzten_Doppelpunkt_und_kein_leeres_Feld()
     {
         var d = Verzeichnisse.Fuer("01B");
