@@ -413,6 +413,8 @@ public static class InhouseNachEdifact
         // SEG-ALC-C-POS, PCD-2-POS and MOA-23-POS.
         var (alc, kurs, betrag) = Nachlassfelder(ebene, zuschlag);
         var felder = new[] { kurs, betrag }.Where(ziele.Hat).ToList();
+        if (felder.Count == 0)
+            return;
         // Only fields that exist as targets join the condition. The first opens IF, and the rest
         // are joined with OR.
         for (var i = 0; i < felder.Count; i++)
