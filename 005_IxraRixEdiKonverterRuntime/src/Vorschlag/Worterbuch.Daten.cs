@@ -139,7 +139,7 @@ public static partial class Feldbedeutung
         // (etwa "name" in "abteilungsname", "city" in "electronic"), zaehlen
         // nur als ganzer Feldname.
         NurGanz = new HashSet<string> { "name", "str", "ort", "land",
-            "wert", "steuer", "uid", "unit", "note", "lot", "gross", "zip", "city", "town" };
+            "wert", "steuer", "uid", "unit", "note", "lot", "gross", "zip", "city", "town", "me" };
 
         // Anschriftenteile je Partei.
         Anschriften = new[]

@@ -139,4 +139,15 @@ public class VorschlagTests
             Assert.Empty(pruefung.Warnungen.Concat(pruefung.Fehler));
         }
     }
+
+    [Fact]
+    public void Vorschlag_ohne_Ziel_fuer_Spalte_oder_Kopfrabatt_bleibt_gueltig()
+    {
+        // DESADV hat keine Rabatte; "Telefonnummer" enthält das kurze Wort "me" (Mengeneinheit).
+        var vorlage = Standardvorlage.Desadv.Replace("Land;\n", "Land;Telefonnummer;\nKR;Rabatt;Rabattbetrag;\n");
+        var vorschlag = InhouseNachEdifact.Erzeuge(Nachrichtenart.Fuer("DESADV")!, vorlage);
+
+        Assert.Empty(new DslInterpreter().Interpret(vorschlag.Definition).Diagnostics);
+        Assert.Contains("K: Telefonnummer", vorschlag.Offen);
+    }
 }
