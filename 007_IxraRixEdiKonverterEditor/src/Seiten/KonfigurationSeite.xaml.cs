@@ -496,7 +496,9 @@ public partial class KonfigurationSeite : Page
             return;
         }
         LadeListe(konfig.Id);
-        ZeigeKonfig(_speicher.LadeKonfiguration(konfig.Id));
+        _konfig = _speicher.LadeKonfiguration(konfig.Id);
+        KonfigZaehler.Text = zaehler.ToString();
+        ZeigeVorschau();
         MainWindow.Hinweis(string.Format(Texte.Partner_ZaehlerGesetzt, konfig.Id, zaehler));
     }
 
