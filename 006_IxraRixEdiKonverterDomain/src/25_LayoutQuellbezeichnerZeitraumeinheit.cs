@@ -1,3 +1,0 @@
-using System.Runtime.CompilerServices;
-
-namespace IxraRix.EdiKonverter.Domain;
