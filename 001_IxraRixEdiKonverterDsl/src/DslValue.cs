@@ -46,19 +46,19 @@ public static class DslValue
         if ( !text.StartsWith( '(' ) ) return text;
 
         bool inText = false;
-        // clamp is the nesting depth. Parentheses inside quoted text are not counted, so ("(" B)
+        // tiefe is the nesting depth. Parentheses inside quoted text are not counted, so ("(" B)
         // yields "(" B.
-        int clamp = 0;
+        int tiefe = 0;
         for ( int i = 0; i < text.Length; i++ )
         {
             switch ( text[ i ] )
             {
                 case '"': inText = !inText; break;
-                case '(' when !inText: clamp++; break;
+                case '(' when !inText: tiefe++; break;
                 case ')' when !inText:
                     // The first return to depth 0 decides. "(A)(B)" closes at index 2, not at the
                     // end, so it is returned unchanged.
-                    if ( --clamp == 0 )
+                    if ( --tiefe == 0 )
                         return i == text.Length - 1
                             ? text.Substring( 1, text.Length - 1 - 1 ).Trim()
                             : text;     //text after the closing parenthesis: unchanged

@@ -226,20 +226,20 @@ public static class LayoutInterpreter
         private Vorlagentext Text(string text, Vorlagenelement element)
         {
             var vorlagentext = new Vorlagentext();
-            var strich = new System.Text.StringBuilder();
+            var festerText = new System.Text.StringBuilder();
             for (var i = 0; i < text.Length; i++)
             {
                 var c = text[i];
                 // Verdoppelte geschweifte Klammer ist Klammer, nie Platzhalter.
                 if ((c == '{' || c == '}') && i + 1 < text.Length && text[i + 1] == c)
                 {
-                    strich.Append(c);
+                    festerText.Append(c);
                     i++;
                     continue;
                 }
                 if (c != '{')
                 {
-                    strich.Append(c);
+                    festerText.Append(c);
                     continue;
                 }
                 var schluss = text.IndexOf('}', i + 1);
@@ -248,7 +248,7 @@ public static class LayoutInterpreter
                     Melde(element.Zeile, string.Format(Texte.L_KlammerOffen, text.Trim()));
                     // Without a closing brace, the rest of the text is kept literally and scanning
                     // stops.
-                    strich.Append(text[i..]);
+                    festerText.Append(text[i..]);
                     break;
                 }
                 var feld = text[(i + 1)..schluss].Trim();
@@ -257,16 +257,16 @@ public static class LayoutInterpreter
                 if (feld.Length == 0 || feld.Any(c => !char.IsLetterOrDigit(c) && "-._~".IndexOf(c) < 0))
                 {
                     Melde(element.Zeile, string.Format(Texte.L_PlatzhalterUngueltig, text[i..(schluss + 1)]));
-                    strich.Append(text[i..(schluss + 1)]);
+                    festerText.Append(text[i..(schluss + 1)]);
                     i = schluss;
                     continue;
                 }
                 // Pending literal text is flushed first, so parts keep their order. For example,
                 // "a{{b}}{x}c" gives ("a{b}", null), ("", short x), ("c", null).
-                if (strich.Length > 0)
+                if (festerText.Length > 0)
                 {
-                    vorlagentext.Teile.Add((strich.ToString(), null));
-                    strich.Clear();
+                    vorlagentext.Teile.Add((festerText.ToString(), null));
+                    festerText.Clear();
                 }
                 if (feld.StartsWith("~~", StringComparison.Ordinal))
                 {
@@ -281,8 +281,8 @@ public static class LayoutInterpreter
                 }
                 i = schluss;
             }
-            if (strich.Length > 0)
-                vorlagentext.Teile.Add((strich.ToString(), null));
+            if (festerText.Length > 0)
+                vorlagentext.Teile.Add((festerText.ToString(), null));
             return vorlagentext;
         }
 

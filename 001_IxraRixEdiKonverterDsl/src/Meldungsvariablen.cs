@@ -14,13 +14,12 @@ internal static class Meldungsvariablen
 {
     public static void Pruefe(KonverterDefinition definition)
     {
-        var benannt = Laufnamen.Teile(definition);
         // Die in irgendeinem Rufkreis angelegten Namen, in Kurzform.
         var bekannt = Laufnamen.Bekannte(definition);
 
         // Only calls named WARNING or ERROR, in any case, are checked. Each report carries the
         // caller and the call's own line.
-        foreach (var (aufrufender, lauf) in benannt)
+        foreach (var (aufrufender, lauf) in Laufnamen.Teile(definition))
             foreach (var aufruf in Alle(lauf.Nodes).OfType<CallNode>()
                 .Where(aufruf => aufruf.Name.Equals("WARNING", StringComparison.OrdinalIgnoreCase)
                     || aufruf.Name.Equals("ERROR", StringComparison.OrdinalIgnoreCase)))

@@ -105,11 +105,11 @@ public static class Zuweisungsformen
                     continue;
                 }
                 string ausdruck = zuweisung.Expression.Raw.Trim();
-                string? wobei = Befund(definition, bekannt, baum, ausdruck);
-                if (wobei is not null)
+                string? befund = Befund(definition, bekannt, baum, ausdruck);
+                if (befund is not null)
                 {
                     definition.Diagnostics.Add(new Diagnose(zuweisung.Zeile,
-                        string.Format(Texte.Z_Zuweisung, sektion, zuweisung.Target, zuweisung.Expression.Raw.Trim(), wobei)));
+                        string.Format(Texte.Z_Zuweisung, sektion, zuweisung.Target, zuweisung.Expression.Raw.Trim(), befund)));
                 }
             }
         }

@@ -58,13 +58,13 @@ public sealed class Weg
             var name = OhnePraefix(kern);
             // Only the first bracket of a step is read. A bracket that is neither a number nor
             // field="value" leaves the step without a selection.
-            var sucheme = Auswahl.Match(c.Value);
-            schritte.Add(sucheme.Success
+            var auswahl = Auswahl.Match(c.Value);
+            schritte.Add(auswahl.Success
                 ? new Schritt(name,
-                    sucheme.Groups["stelle"].Success
-                        ? int.Parse(sucheme.Groups["stelle"].Value, System.Globalization.CultureInfo.InvariantCulture) : null,
-                    sucheme.Groups["feld"].Success ? OhnePraefix(sucheme.Groups["feld"].Value) : null,
-                    sucheme.Groups["wert"].Success ? sucheme.Groups["wert"].Value : null)
+                    auswahl.Groups["stelle"].Success
+                        ? int.Parse(auswahl.Groups["stelle"].Value, System.Globalization.CultureInfo.InvariantCulture) : null,
+                    auswahl.Groups["feld"].Success ? OhnePraefix(auswahl.Groups["feld"].Value) : null,
+                    auswahl.Groups["wert"].Success ? auswahl.Groups["wert"].Value : null)
                 : new Schritt(name, null, null, null));
         }
         return new Weg(text, text.StartsWith('/'), schritte);
