@@ -67,18 +67,18 @@ public static class Beispiele
 
         foreach (var p in quelle.AllePartner())
         {
-            if (!vorhandeneGlns.TryGetValue(p.Gln, out var vorhanden_))
+            if (!vorhandeneGlns.TryGetValue(p.Gln, out var zielPartner))
             {
-                vorhanden_ = ziel.SpeicherePartner(new Partner { Firmenname = p.Firmenname, Gln = p.Gln });
+                zielPartner = ziel.SpeicherePartner(new Partner { Firmenname = p.Firmenname, Gln = p.Gln });
                 // Registering the new partner lets a later source partner with the same GLN reuse
                 // it instead of creating a second one.
-                vorhandeneGlns[p.Gln] = vorhanden_;
+                vorhandeneGlns[p.Gln] = zielPartner;
                 // Only newly created partners are listed. A partner that already exists is reused
                 // silently and does not appear in Vorhanden.
-                partner.Add(vorhanden_.ToString());
+                partner.Add(zielPartner.ToString());
             }
 
-            partnerIds[p.Id] = vorhanden_.Id;
+            partnerIds[p.Id] = zielPartner.Id;
         }
 
         // Matching ignores case, so a target converter "Foo" blocks a source converter "FOO".

@@ -403,12 +403,11 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
             // Id 0 means a new row. Any other Id must exist, or Aendere throws.
             if (partner.Id == 0)
             {
-                int id = FuegeEin(
+                // The Id is set on the object only after the insert succeeded.
+                partner.Id = FuegeEin(
                     verbindung,
                     "INSERT INTO Partner (Firmenname, Gln) VALUES ($firma, $gln)",
                     ("$firma", partner.Firmenname), ("$gln", partner.Gln));
-                // The Id is set on the object only after the insert succeeded.
-                partner.Id = id;
             }
             else
             {
@@ -464,12 +463,11 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
         {
             if (konverter.Id == 0)
             {
-                int id = FuegeEin(
+                konverter.Id = FuegeEin(
                     verbindung,
                     "INSERT INTO Konverter (Name, Definition, Verzeichnis) VALUES ($name, $def, $verzeichnis)",
                     ("$name", konverter.Name), ("$def", konverter.Definition),
                     ("$verzeichnis", konverter.Verzeichnis));
-                konverter.Id = id;
             }
             else
             {
@@ -509,8 +507,7 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
             SqliteCommand befehl = verbindung.CreateCommand();
             befehl.CommandText = "DELETE FROM Konverter WHERE Name = $name";
             befehl.Parameters.AddWithValue("$name", name);
-            int anzahl = befehl.ExecuteNonQuery();
-            return anzahl;
+            return befehl.ExecuteNonQuery();
         });
     }
 
@@ -621,15 +618,15 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
             throw new InvalidOperationException(Texte.Konfiguration_DateienFehlen);
         }
 
-        Konfiguration ausgeloest = k.MitBasis(@"C:\Basis");
+        Konfiguration aufgeloest = k.MitBasis(@"C:\Basis");
 
-        string eingabefehl = Eingabename.Pruefe(ausgeloest.Eingabedatei);
+        string eingabefehl = Eingabename.Pruefe(aufgeloest.Eingabedatei);
         if (eingabefehl != null)
         {
             throw new InvalidOperationException(eingabefehl);
         }
 
-        IReadOnlyList<string> unbekannt = Ausgabename.UnbekanntePlatzhalter(ausgeloest.Ausgabedatei);
+        IReadOnlyList<string> unbekannt = Ausgabename.UnbekanntePlatzhalter(aufgeloest.Ausgabedatei);
         if (unbekannt.Count > 0)
         {
             throw new InvalidOperationException(
@@ -652,17 +649,17 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
         }
 
         // Both retention limits allow 0 to 3650 days.
-        if (k.ArchivTage is < 0 or > 3650)
+        if (k.ArchivTage is < 0 or > Konfiguration.MaxArchivTage)
         {
             throw new InvalidOperationException(
-                string.Format(Texte.Konfiguration_ArchivTage, 3650));
+                string.Format(Texte.Konfiguration_ArchivTage, Konfiguration.MaxArchivTage));
         }
 
         k.Archivordner = k.Archivordner.Trim();
-        if (k.LogTage is < 0 or > 3650)
+        if (k.LogTage is < 0 or > Konfiguration.MaxLogTage)
         {
             throw new InvalidOperationException(
-                string.Format(Texte.Konfiguration_LogTage, 3650));
+                string.Format(Texte.Konfiguration_LogTage, Konfiguration.MaxLogTage));
         }
 
         k.Logordner = k.Logordner.Trim();
@@ -753,7 +750,7 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
                         Zeit = DateTime.Now,
                         KonfigurationId = k.Id,
                         Aktion = k.ArchivLoeschenAusserhalb
-                            ? "Freigabe erteilt" : "Freigabe entzogen",
+                            ? Loescheintrag.FreigabeErteilt : Loescheintrag.FreigabeEntzogen,
                         Pfad = k.Archivordner.Length > 0
                             ? k.Archivordner : Texte.ArchivNebenEingabe,
                         Benutzer = Loescheintrag.AktuellerBenutzer,
@@ -987,9 +984,9 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
     /// </summary>
     public void SpeichereGlobaleKonfiguration(GlobaleKonfiguration konfiguration)
     {
-        if (konfiguration.ProtokollTage is < 0 or > 3650)
+        if (konfiguration.ProtokollTage is < 0 or > GlobaleKonfiguration.MaxProtokollTage)
         {
-            throw new InvalidOperationException(string.Format(Texte.ProtokollTage, 3650));
+            throw new InvalidOperationException(string.Format(Texte.ProtokollTage, GlobaleKonfiguration.MaxProtokollTage));
         }
 
         if (!Sprache.IstGueltig(konfiguration.Sprache))
@@ -1039,7 +1036,7 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
         CultureInfo feste = CultureInfo.InvariantCulture;
         using SqliteConnection verbindung = Oeffne();
         using SqliteTransaction transaktion = verbindung.BeginTransaction();
-        foreach ((string schluessel, string wert) wert in new[]
+        foreach ((string schluessel, string wert) eintrag in new[]
         {
             (SchluesselProtokollTage, konfiguration.ProtokollTage.ToString(feste)),
             (SchluesselSprache, konfiguration.Sprache ?? ""),
@@ -1060,7 +1057,7 @@ public class SqliteKonfigurationsSpeicher : IKonfigurationsSpeicher
                 """
                 INSERT INTO Einstellung (Schluessel, Wert) VALUES ($schluessel, $wert)
                 ON CONFLICT (Schluessel) DO UPDATE SET Wert = excluded.Wert
-                """, ("$schluessel", wert.schluessel), ("$wert", wert.wert)).ExecuteNonQuery();
+                """, ("$schluessel", eintrag.schluessel), ("$wert", eintrag.wert)).ExecuteNonQuery();
         }
 
         transaktion.Commit();
