@@ -34,8 +34,7 @@ public static class ZugferdPdf
 
         if (muster)
         {
-            var document = Seite(daten, zeit, muster: true);
-            return document.GeneratePdf();
+            return Seite(daten, zeit, muster: true).GeneratePdf();
         }
 
         // A fresh GUID-named folder per call keeps concurrent conversions from overwriting each

@@ -26,11 +26,11 @@ public static class Musterbeschreibung
         var sb = new StringBuilder(muster).AppendLine();
 
         // Die Wertstelle wird vor dem Trennen ersetzt.
-        var segmente = Wert.Replace(muster, Wertstelle.ToString(), 1).Split('+', StringSplitOptions.None);
+        var elemente = Wert.Replace(muster, Wertstelle.ToString(), 1).Split('+', StringSplitOptions.None);
 
         // Tags are matched in upper case, so "nad" finds NAD. Only the first VALUE becomes a
         // placeholder.
-        var kennung = segmente[0].Trim().ToUpperInvariant();
+        var kennung = elemente[0].Trim().ToUpperInvariant();
 
         var herkunft = Quelle(kennung, verzeichnis, dienst);
 
@@ -46,9 +46,9 @@ public static class Musterbeschreibung
         var vorgesehen = definition.Entries.OrderBy(entry => entry.Position).ToList();
 
         // Index 0 is the tag, so position s maps to directory entry s - 1 in position order.
-        for (var s = 1; s < segmente.Length; s++)
+        for (var s = 1; s < elemente.Length; s++)
         {
-            var teile = segmente[s].Split(':', StringSplitOptions.None);
+            var teile = elemente[s].Split(':', StringSplitOptions.None);
 
             // Leere Datenelemente werden übergangen.
             if (teile.All(teil => teil.Length == 0))
@@ -77,13 +77,13 @@ public static class Musterbeschreibung
             }
             else
             {
-                var herkömmlich = herkunft?.Composite(entry.ElementId);
+                var komposit = herkunft?.Composite(entry.ElementId);
 
                 // An unknown composite gives an empty list, so every filled component is reported
                 // as not provided for.
-                var erwartet = herkömmlich?.Entries.OrderBy(teil => teil.Position).ToList() ?? new List<CompositeEntry>();
+                var erwartet = komposit?.Entries.OrderBy(teil => teil.Position).ToList() ?? new List<CompositeEntry>();
 
-                sb.AppendLine($"  {s}. {entry.ElementId} {herkömmlich?.Name}".TrimEnd());
+                sb.AppendLine($"  {s}. {entry.ElementId} {komposit?.Name}".TrimEnd());
 
                 for (var c = 0; c < teile.Length; c++)
                 {

@@ -28,8 +28,7 @@ public static class Mustererzeugung
         EdifactDirectory? verzeichnis = null, EdifactDirectory? dienst = null, bool mitNachsatz = false)
     {
         var gruppen = Zerlege(segment, gruppentrenner, feldtrenner, freigabe);
-        var fundort = Finde(gruppen, stelle);
-        var (gruppenIndex, feldIndex) = fundort;
+        var (gruppenIndex, feldIndex) = Finde(gruppen, stelle);
         // -1 means no part matched; 0 is the segment tag, so a cursor on the tag also gives no
         // suggestion.
         if (gruppenIndex <= 0) return null;                             // keine Stelle im Bestand
@@ -58,7 +57,7 @@ public static class Mustererzeugung
             // Only a group's first field is judged. If it keeps its raw value, any filled later
             // fields collapse to one *, so ABC:12 becomes ABC:* with ':' as field separator.
             muster.Append(gruppentrenner).Append(spur != "*" && gruppen[g].Skip(1).Any(t => t.Roh.Length > 0)
-                ? spur + feldtrenner + "*" : (spur == "*" ? "*" : spur));
+                ? spur + feldtrenner + "*" : spur);
         }
         muster.Append(gruppentrenner);
         for (int f = 0; f < feldIndex; f++)
@@ -146,8 +145,8 @@ public static class Mustererzeugung
         var eintrag = eintraege[gruppe - 1];
         if (!eintrag.IsComposite) return feld == 0 ? eintrag.ElementId : null;
 
-        var eignung = quelle.Composite(eintrag.ElementId)?.Entries.OrderBy(e => e.Position).ToList();
-        return eignung != null && feld < eignung.Count ? eignung[feld].ElementId : null;
+        var komponenten = quelle.Composite(eintrag.ElementId)?.Entries.OrderBy(e => e.Position).ToList();
+        return komponenten != null && feld < komponenten.Count ? komponenten[feld].ElementId : null;
     }
 
     private static string Entwerte(string text, char? freigabe)

@@ -48,7 +48,7 @@ public class MessageValidator
         }
 
         var counts = new Dictionary<string, int>(StringComparer.Ordinal);
-        var projekt = false;
+        var nachrichtOffen = false;
 
         foreach (var segment in document.Segments)
         {
@@ -57,14 +57,14 @@ public class MessageValidator
             switch (segment.Tag)
             {
                 case "UNH":
-                    projekt = true;     // Nachricht offen: übergehen, wie Validate es tut
+                    nachrichtOffen = true;     // Nachricht offen: übergehen, wie Validate es tut
                     continue;
                 case "UNT":
-                    projekt = false;
+                    nachrichtOffen = false;
                     continue;
             }
 
-            if (projekt)
+            if (nachrichtOffen)
             {
                 continue;
             }
