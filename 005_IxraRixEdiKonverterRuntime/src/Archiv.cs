@@ -134,13 +134,13 @@ public static class Archiv
 
         // Only a stamp at the end of the name is removed, with or without a counter.
         // "a_yyyyMMdd_HHmmss_2.xml" becomes "a.xml".
-        var stempel = new Regex(@"_\d{8}_\d{6}(?:_\d+)?$").Replace(
+        var ohneStempel = new Regex(@"_\d{8}_\d{6}(?:_\d+)?$").Replace(
             Path.GetFileNameWithoutExtension(archivdatei), "");
 
         // The extension comes from the archive file, the folder from the input.
         return Path.Combine(
             Path.GetDirectoryName(Path.GetFullPath(eingabe)) ?? "",
-            stempel + Path.GetExtension(archivdatei));
+            ohneStempel + Path.GetExtension(archivdatei));
     }
 
     /// <summary>

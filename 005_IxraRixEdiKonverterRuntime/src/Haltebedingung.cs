@@ -60,10 +60,10 @@ public sealed class Haltebedingung
 
         // Ein nicht verstandener Vergleich oder einer ohne linken Operanden wird
         // als Fehler gemeldet.
-        ConditionTerm? alsObenRand = knoten.Terms.FirstOrDefault(t => t.IsUnparsed || t.Left.Length == 0);
-        if (alsObenRand is not null)
+        ConditionTerm? unverstanden = knoten.Terms.FirstOrDefault(t => t.IsUnparsed || t.Left.Length == 0);
+        if (unverstanden is not null)
         {
-            fehler = string.Format(Texte.H_NichtVerstanden, alsObenRand.Raw);
+            fehler = string.Format(Texte.H_NichtVerstanden, unverstanden.Raw);
             return null;
         }
         return new Haltebedingung(text, knoten);

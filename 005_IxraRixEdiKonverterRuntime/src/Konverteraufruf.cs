@@ -156,10 +156,10 @@ public class Konverteraufruf
         }
 
         // A null or empty note leaves the result as it is.
-        return nachtrag is { Length: > 0 } laengerer
+        return nachtrag is { Length: > 0 } vermerk
             ? ergebnis with
             {
-                Meldung = ergebnis.Meldung + Environment.NewLine + laengerer,
+                Meldung = ergebnis.Meldung + Environment.NewLine + vermerk,
             }
             : ergebnis;
     }
@@ -389,7 +389,7 @@ public class Konverteraufruf
                     konfiguration, konfiguration.Eingabedatei, ex.Message));
         }
 
-        if (erste is not { } datei)
+        if (erste is not { } eingabe)
         {
             return new Laufergebnis(
                 Rueckgabewert.EingabedateiFehlt,
@@ -404,7 +404,6 @@ public class Konverteraufruf
                         konfiguration, konfiguration.Eingabedatei));
         }
 
-        var eingabe = datei;
         protokoll.Eingabedatei = eingabe;
 
         // Ohne Zaehler und Rechnungsnummer wird eine vorhandene Zieldatei
@@ -507,14 +506,14 @@ public class Konverteraufruf
         {
             // The invoice number is read from the converted output. If none is found, info
             // explains why.
-            var (zeichen, info) = Rechnungsnummer.Aus(wandlung.Ausgabe);
-            if (zeichen is null)
+            var (gelesen, info) = Rechnungsnummer.Aus(wandlung.Ausgabe);
+            if (gelesen is null)
             {
                 return new Laufergebnis(
                     Rueckgabewert.Wandlungsfehler,
                     string.Format(Texte.A_Rechnungsnummer, konfiguration, info));
             }
-            rechnungsnummer = zeichen;
+            rechnungsnummer = gelesen;
         }
 
         var ziel = Ausgabename.Bilde(ausgabename, 0, jetzt, rechnungsnummer);
@@ -552,16 +551,16 @@ public class Konverteraufruf
         }
 
         string? zieldateiZusatz = null;
-        if (wandlung.Zusatz is { } dasZusatzziel)
+        if (wandlung.Zusatz is { } zusatzziel)
         {
-            var dasNameZusatz = ZusatzName(
-                dasZusatzziel.Name, ziel, mitZaehler, nummer, konfiguration, jetzt, rechnungsnummer);
-            if (dasNameZusatz.Fehler is { } noFehler)
+            var zusatzname = ZusatzName(
+                zusatzziel.Name, ziel, mitZaehler, nummer, konfiguration, jetzt, rechnungsnummer);
+            if (zusatzname.Fehler is { } fehler)
             {
-                return noFehler;
+                return fehler;
             }
 
-            zieldateiZusatz = dasNameZusatz.Name;
+            zieldateiZusatz = zusatzname.Name;
         }
 
         // Erst in Temporaerdateien schreiben, dann umbenennen.
@@ -569,12 +568,12 @@ public class Konverteraufruf
         var zusatztemp = zieldateiZusatz is null ? null : zieldateiZusatz + ".tmp";
         try
         {
-            foreach (var ordner in new[] { ziel, zieldateiZusatz }.OfType<string>())
+            foreach (var datei in new[] { ziel, zieldateiZusatz }.OfType<string>())
             {
-                var dort = Path.GetDirectoryName(Path.GetFullPath(ordner));
-                if (!string.IsNullOrEmpty(dort))
+                var ordner = Path.GetDirectoryName(Path.GetFullPath(datei));
+                if (!string.IsNullOrEmpty(ordner))
                 {
-                    Directory.CreateDirectory(dort);
+                    Directory.CreateDirectory(ordner);
                 }
             }
 
@@ -607,10 +606,10 @@ public class Konverteraufruf
                 catch (Exception err) when (err is IOException or UnauthorizedAccessException) { }
             }
             // Die Meldung nennt die Datei, die nicht geschrieben wurde.
-            var dasDa = File.Exists(ziel) ? zieldateiZusatz : ziel;
+            var nichtGeschrieben = File.Exists(ziel) ? zieldateiZusatz : ziel;
             return new Laufergebnis(
                 Rueckgabewert.Dateifehler,
-                string.Format(Texte.A_NichtSchreibbar, konfiguration, dasDa, ex.Message));
+                string.Format(Texte.A_NichtSchreibbar, konfiguration, nichtGeschrieben, ex.Message));
         }
 
         // Set only after both outputs are in place. Before that, the log path is built without an
@@ -637,10 +636,10 @@ public class Konverteraufruf
 
         if (konfiguration.Archivieren)
         {
-            string dasArchiviert;
+            string archivdatei;
             try
             {
-                dasArchiviert = Archiv.Archiviere(
+                archivdatei = Archiv.Archiviere(
                     eingabe, konfiguration.Archivordner, jetzt);
             }
             catch (Exception ex)
@@ -654,8 +653,8 @@ public class Konverteraufruf
                         + string.Format(Texte.A_NichtArchiviert, ex.Message));
             }
 
-            meldung += string.Format(Texte.A_Archiviert, dasArchiviert);
-            protokoll.Archivdatei = dasArchiviert;
+            meldung += string.Format(Texte.A_Archiviert, archivdatei);
+            protokoll.Archivdatei = archivdatei;
 
             // Archive cleanup runs only after successful archiving. Its errors become text and
             // never change the result.
@@ -699,8 +698,7 @@ public class Konverteraufruf
             // from the main path, compared case-insensitively.
             if (!Ausgabename.HatZaehler(muster) || ausgabeMitZaehler)
             {
-                string? dort;
-                dort = Pfad(nummer);
+                var dort = Pfad(nummer);
                 return File.Exists(dort) || dort.Equals(Path.GetFullPath(ausgabe),
                         StringComparison.OrdinalIgnoreCase)
                         ? (dort, new Laufergebnis(Rueckgabewert.AusgabedateiVorhanden,

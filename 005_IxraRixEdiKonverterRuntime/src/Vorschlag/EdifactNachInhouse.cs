@@ -341,12 +341,12 @@ public static class EdifactNachInhouse
     {
         // With UNS in the message, UNS also flushes the header and the open position. A message
         // section without any LIN still gets its header record written.
-        var koepfeVerrechnen = plan.Aufbau.HatUns;
+        var mitUns = plan.Aufbau.HatUns;
 
         text.AppendLine();
-        text.AppendLine(koepfeVerrechnen ? Texte.EIL_UebergangUns : Texte.EIL_Uebergang);
+        text.AppendLine(mitUns ? Texte.EIL_UebergangUns : Texte.EIL_Uebergang);
         text.AppendLine(": IF S-SEG = \"LIN\"");
-        if (koepfeVerrechnen)
+        if (mitUns)
         {
             text.AppendLine(": OR S-SEG = \"UNS\"");
         }
@@ -421,10 +421,10 @@ public static class EdifactNachInhouse
         text.AppendLine(":    INC (TMP-ZAEHLER)");
         text.AppendLine(": END-IF");
 
-        var artikeltext = Einer(plan, Ebene.Position, "PIA");
-        if (artikeltext is not null)
+        var artikelnummer = Einer(plan, Ebene.Position, "PIA");
+        if (artikelnummer is not null)
         {
-            Zuweisung(text, "PIA", artikeltext, "PIA+*+VALUE");
+            Zuweisung(text, "PIA", artikelnummer, "PIA+*+VALUE");
         }
 
         var artikelbeschreibung = Einer(plan, Ebene.Position, "IMD");

@@ -271,14 +271,14 @@ public static class InhouseNachEdifact
     {
         Tue(text, einzug, "IF TMP-KOPF-OFFEN = 1");
         var innen = einzug + Ein1;
-        var siegel = new List<(int Ordnung, Action Schreibe)>();
+        var segmente = new List<(int Ordnung, Action Schreibe)>();
         foreach (var (feld, _) in ziele.Von(Ebene.Kopf, "FTX"))
-            siegel.Add((ziele.Ordnung(Ebene.Kopf, "FTX"),
+            segmente.Add((ziele.Ordnung(Ebene.Kopf, "FTX"),
                 () => SchreibeWennGefuellt(text, innen, feld, "SEG-FTX-ACI")));
         // Only RFF without a group is written here, in the same way as in the TARGET section.
         foreach (var (feld, stelle) in
             ziele.Von(Ebene.Kopf, "RFF").Where(z => z.Stelle.Gruppe.Length == 0))
-            siegel.Add((ziele.Ordnung(Ebene.Kopf, "RFF"), () =>
+            segmente.Add((ziele.Ordnung(Ebene.Kopf, "RFF"), () =>
             {
                 Tue(text, innen, $"IF {feld} NOT = EMPTY");
                 Schreibe(text, innen + Ein1, "SEG-" + feld);
@@ -289,7 +289,7 @@ public static class InhouseNachEdifact
                 Tue(text, innen, "END-IF");
             }));
         foreach (var qualifier in ziele.Von(Ebene.Kopf, "NAD").Select(z => z.Stelle.Qualifier).Distinct())
-            siegel.Add((ziele.Ordnung(Ebene.Kopf, "NAD"), () =>
+            segmente.Add((ziele.Ordnung(Ebene.Kopf, "NAD"), () =>
             {
                 Schreibe(text, innen, "SEG-NAD-" + qualifier);
                 // The party's VAT number follows its own NAD as RFF+VA.
@@ -297,16 +297,16 @@ public static class InhouseNachEdifact
                     SchreibeWennGefuellt(text, innen, "NAD-" + qualifier + "-UST", "SEG-RFF-VA-" + qualifier);
             }));
         foreach (var (feld, _) in ziele.Von(Ebene.Kopf, "CUX"))
-            siegel.Add((ziele.Ordnung(Ebene.Kopf, "CUX"),
+            segmente.Add((ziele.Ordnung(Ebene.Kopf, "CUX"),
                 () => SchreibeWennGefuellt(text, innen, feld, "SEG-CUX")));
         foreach (var (feld, _) in ziele.Von(Ebene.Kopf, "TOD"))
-            siegel.Add((ziele.Ordnung(Ebene.Kopf, "TOD"),
+            segmente.Add((ziele.Ordnung(Ebene.Kopf, "TOD"),
                 () => SchreibeWennGefuellt(text, innen, feld, "SEG-TOD")));
         if (ziele.Plan.Art.Versandstufe)
-            siegel.Add((int.MaxValue, () => Schreibe(text, innen, "SEG-CPS")));
+            segmente.Add((int.MaxValue, () => Schreibe(text, innen, "SEG-CPS")));
         // OrderBy is stable. Segments with the same Ordnung keep the order in which they were
         // added (FTX, RFF, NAD, CUX, TOD), and CPS, at int.MaxValue, is always last.
-        foreach (var s in siegel.OrderBy(s => s.Ordnung))
+        foreach (var s in segmente.OrderBy(s => s.Ordnung))
             s.Schreibe();
         // Resetting the flag makes sure the header segments are written only once per document.
         Setze(text, innen, "TMP-KOPF-OFFEN", "0");
@@ -411,8 +411,8 @@ public static class InhouseNachEdifact
     {
         // The names match those that Zielfeld produces; for example, a position surcharge uses
         // SEG-ALC-C-POS, PCD-2-POS and MOA-23-POS.
-        var (alc, kurs, betrag) = Nachlassfelder(ebene, zuschlag);
-        var felder = new[] { kurs, betrag }.Where(ziele.Hat).ToList();
+        var (alc, prozent, betrag) = Nachlassfelder(ebene, zuschlag);
+        var felder = new[] { prozent, betrag }.Where(ziele.Hat).ToList();
         if (felder.Count == 0)
             return;
         // Only fields that exist as targets join the condition. The first opens IF, and the rest
@@ -683,18 +683,18 @@ public static class InhouseNachEdifact
             Tue(text, einzug + Ein1, Texte.IEL_EndsatzWarnung);
             Tue(text, einzug, "END-IF");
         }
-        var siegel = new List<(int Ordnung, Action Schreibe)> { (ziele.Ordnung(Ebene.Abschluss, "CNT"), () => Schreibe(text, einzug, "SEG-CNT")) };
+        var segmente = new List<(int Ordnung, Action Schreibe)> { (ziele.Ordnung(Ebene.Abschluss, "CNT"), () => Schreibe(text, einzug, "SEG-CNT")) };
         // Summary MOA segments are sorted by their numeric qualifier, not by the ordinal field
         // name, so MOA 79 comes before MOA 125. The sort is stable and all entries share one
         // Ordnung, so this order survives the later sort. int.Parse throws if a qualifier is not
         // numeric.
         foreach (var (feld, stelle) in
             ziele.Von(Ebene.Abschluss, "MOA").Where(z => z.Stelle.Gruppe.Length == 0).OrderBy(z => int.Parse(z.Stelle.Qualifier)))
-            siegel.Add((ziele.Ordnung(Ebene.Abschluss, "MOA"), () => SchreibeWennGefuellt(text, einzug, feld, "SEG-" + feld)));
+            segmente.Add((ziele.Ordnung(Ebene.Abschluss, "MOA"), () => SchreibeWennGefuellt(text, einzug, feld, "SEG-" + feld)));
         // Tax sums are written only when a tax line record fills the table.
         if (ziele.Satz(Steuerzeile) != null)
-            siegel.Add((ziele.Ordnung(Ebene.Abschluss, "TAX"), () => Steuerzeilen(text, einzug)));
-        foreach (var s in siegel.OrderBy(s => s.Ordnung))
+            segmente.Add((ziele.Ordnung(Ebene.Abschluss, "TAX"), () => Steuerzeilen(text, einzug)));
+        foreach (var s in segmente.OrderBy(s => s.Ordnung))
             s.Schreibe();
         // UNT wiederholt die Nachrichtenreferenz aus UNH.
         Setze(text, einzug, "UNT-NR", "UNH-NR");
@@ -1222,7 +1222,7 @@ public static class InhouseNachEdifact
     /// <summary>
     /// Die Namen des ALC-Satzes und der Felder für Prozentsatz und Betrag je Ebene.
     /// </summary>
-    private static (string Alc, string Kurs, string Betrag) Nachlassfelder(string ebene, bool zuschlag) => zuschlag
+    private static (string Alc, string Prozent, string Betrag) Nachlassfelder(string ebene, bool zuschlag) => zuschlag
         ? ("SEG-ALC-C-" + ebene, "PCD-2-" + ebene, "MOA-23-" + ebene)
         : ("SEG-ALC-" + ebene, "PCD-" + ebene, "MOA-204-" + ebene);
 
@@ -1235,9 +1235,9 @@ public static class InhouseNachEdifact
     /// <param name="zuschlag">Schreibt einen Zuschlag statt eines Rabatts.</param>
     private static void Rabattsegmente(StringBuilder text, Ziele ziele, string ebene, string zweck, bool zuschlag = false)
     {
-        var (alc, kurs, betrag) = Nachlassfelder(ebene, zuschlag);
+        var (alc, prozent, betrag) = Nachlassfelder(ebene, zuschlag);
         // Neither field is a target, so no segment is declared at all.
-        if (!ziele.Hat(kurs) && !ziele.Hat(betrag))
+        if (!ziele.Hat(prozent) && !ziele.Hat(betrag))
             return;
         Satz(text, alc, string.Format(zuschlag ? Texte.SEG_AlcZuschlag : Texte.SEG_Alc, zweck));
         if (zuschlag)
@@ -1246,11 +1246,11 @@ public static class InhouseNachEdifact
         // below differ in the same way.
         Konstante(text, zuschlag ? "ALC+C+++1+ABK" : "ALC+A+++1+DI");
         Segmentende(text);
-        if (ziele.Hat(kurs))
+        if (ziele.Hat(prozent))
         {
-            Satz(text, "SEG-" + kurs, string.Format(zuschlag ? Texte.SEG_PcdZuschlag : Texte.SEG_Pcd, zweck));
+            Satz(text, "SEG-" + prozent, string.Format(zuschlag ? Texte.SEG_PcdZuschlag : Texte.SEG_Pcd, zweck));
             Konstante(text, zuschlag ? "PCD+2:" : "PCD+1:");
-            Feld(text, kurs, "Z6(2).TRIM", Leer);
+            Feld(text, prozent, "Z6(2).TRIM", Leer);
             Segmentende(text);
         }
         if (ziele.Hat(betrag))

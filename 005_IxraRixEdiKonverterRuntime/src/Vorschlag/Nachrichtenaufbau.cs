@@ -39,8 +39,8 @@ public sealed class Nachrichtenaufbau
         ImdMitMerkmal = imd == null || imd.Count <= 1 || imd[1].IsComposite;
         // Also true when the third element is not a composite the directory knows.
         ImdMitSprache = imd == null || imd.Count <= 2
-            || verzeichnis.Composite(imd[2].ElementId) is not { } code
-            || code.Entries.Any(e => e.ElementId == "3453");
+            || verzeichnis.Composite(imd[2].ElementId) is not { } komposit
+            || komposit.Entries.Any(e => e.ElementId == "3453");
     }
 
     /// <summary>Ob die Nachricht auf oberster Ebene ein UNS-Segment kennt.</summary>

@@ -209,7 +209,7 @@ public static class Satzordnung
         // The prefix contains no hyphens, so the first part is the prefix and the rest is the
         // column name, with its own hyphens restored.
         string[] teile = vorschlag.Split('-');
-        string feldname = (teile[0].ToUpperInvariant() + "-"
+        string feldname = (teile[0] + "-"
             + Feldbedeutung.Vereinfache(string.Join("-", teile.Skip(1)))).ToUpperInvariant();
         if (vergeben.Add(feldname))
         {
