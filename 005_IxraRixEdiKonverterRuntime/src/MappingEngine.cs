@@ -12,7 +12,7 @@ namespace IxraRix.EdiKonverter.Runtime;
 /// The source may be a file of fixed-length or delimited records, an EDIFACT
 /// interchange, or a tree (XML or JSON) whose values are addressed by a path. The
 /// target may be a file of records, a tree, or a PDF template. The source's
-/// <c>DATENFORMAT</c> decides how the input is read. The target's <c>DATENFORMAT</c>
+/// <c>FORMAT</c> decides how the input is read. The target's <c>FORMAT</c>
 /// decides how the output is written.
 /// <para>
 /// <see cref="Convert"/> returns the converted document only. <see cref="Wandle"/>
@@ -28,7 +28,7 @@ public class MappingEngine
     public IReadOnlyList<string> Warnungen => _executor?.Warnungen ?? new List<string>();
 
     /// <summary>
-    /// <c>CANCEL</c> messages: the mapping wanted to give up on a record, so that
+    /// <c>ERROR</c> messages: the mapping wanted to give up on a record, so that
     /// record did not reach the target. Reported separately from <see cref="Warnungen"/>
     /// so a run that declined some rows can be told apart from one that saw odd ones.
     /// </summary>
@@ -47,10 +47,10 @@ public class MappingEngine
     private IfAuswertung Auswertung(IfNode wenn)
     {
         // An IF that was never reached, or any IF before the first run, counts (0, 0).
-        var liste = _executor is not null && _executor.IfZaehler.TryGetValue(wenn, out var zaehler)
+        var zaehlung = _executor is not null && _executor.IfZaehler.TryGetValue(wenn, out var zaehler)
             ? zaehler
             : (0, 0);
-        return new IfAuswertung(wenn.Sektion, wenn.Zeile, wenn.Condition.Raw, liste.Item1, liste.Item2);
+        return new IfAuswertung(wenn.Sektion, wenn.Zeile, wenn.Condition.Raw, zaehlung.Item1, zaehlung.Item2);
     }
 
     /// <summary>
@@ -78,8 +78,8 @@ public class MappingEngine
                         yield return innen;
                     }
                     break;
-                case ForNode von:
-                    foreach (var innen in AlleIfs(von.Body))
+                case ForNode schleife:
+                    foreach (var innen in AlleIfs(schleife.Body))
                     {
                         yield return innen;
                     }
@@ -361,7 +361,7 @@ public class MappingEngine
         foreach (var field in record.Fields)
         {
             // A null DefaultValue becomes "". Both starting values pass through Laufwert, so
-            // TODAY() and NOW() resolve at each reset, not once per run.
+            // system constants such as ~~PARTNER-GLN resolve at each reset, not once per run.
             exec.SetVar(field.Name, Laufwert(vorlage ? field.DefaultValue ?? "" : field.InitialValue));
         }
     }
@@ -380,18 +380,18 @@ public class MappingEngine
             string wert = RunExecutor.Text(exec.GetVar(feld.Name));
             roh[feld.Name] = wert;
             // A value that is only whitespace skips the formatter, and its filled entry is "".
-            gefuellt[feld.Name] = wert.Trim().Length == 0 ? "" : FieldFormatter.Format(Wiemitpunktv(feld), wert, _def.Global.DecimalCharacter, definition.Name, exec.QuellDezimalzeichen);
+            gefuellt[feld.Name] = wert.Trim().Length == 0 ? "" : FieldFormatter.Format(AlsVariabel(feld), wert, _def.Global.DecimalCharacter, definition.Name, exec.QuellDezimalzeichen);
         }
         return (roh, gefuellt);
     }
 
     /// <summary>
-    /// A default that is a system constant — <c>TODAY()</c>, <c>NOW()</c> —
-    /// means the instant the segment is written, not the one the mapping was
+    /// A default that is a system constant — <c>~~PARTNER-GLN</c>, <c>~~ABSENDER-GLN</c> —
+    /// takes the value of the run when the record is reset, not when the mapping was
     /// loaded; resolved then, the way expression strings are.
     /// </summary>
     private string Laufwert(string wert)
-        => Systemkonstanten.IstVorbelegt(wert) && _def.Global.TryGetConstantZurLaufzeit(wert, out var geheilt) ? geheilt : wert;
+        => Systemkonstanten.IstVorbelegt(wert) && _def.Global.TryGetConstantZurLaufzeit(wert, out var aufgeloest) ? aufgeloest : wert;
 
     /// <summary>
     /// The value of every field that has a target path, in definition order, each
@@ -408,8 +408,8 @@ public class MappingEngine
             {
                 continue;   // no value on the tree the rule does not keep
             }
-            // The value written is formatted as Strict, not with the field's own attribute.
-            yield return (feld.Zielweg, Formatiert(Wiemitpunktv(feld)));
+            // The value written is formatted as Variable, not with the field's own attribute.
+            yield return (feld.Zielweg, Formatiert(AlsVariabel(feld)));
             // Fixed attributes land on the field's element as `@`-prefixed entries.
             string weg = feld.Zielweg == "#text" ? "" : feld.Zielweg.EndsWith(".#text", StringComparison.Ordinal) ? feld.Zielweg[..^".#text".Length] : feld.Zielweg;
             // A path "Kopf.Datum.#text" with attribute "art" yields "Kopf.Datum.@art". A bare
@@ -425,10 +425,10 @@ public class MappingEngine
     }
 
     /// <summary>
-    /// A copy of the field definition with the <c>Strict</c> attribute, so that
+    /// A copy of the field definition with the <c>Variable</c> attribute, so that
     /// <see cref="FieldFormatter"/> formats a value regardless of the field's own attribute.
     /// </summary>
-    private static FieldDefinition Wiemitpunktv(FieldDefinition feld) => new()
+    private static FieldDefinition AlsVariabel(FieldDefinition feld) => new()
     {
         Name = feld.Name,
         Type = feld.Type,

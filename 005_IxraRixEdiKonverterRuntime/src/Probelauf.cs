@@ -140,7 +140,7 @@ public static class Probelauf
     /// </summary>
     public static (Probeergebnis, Ablauf?) FuehreMitAblauf(string definitionstext, string eingabe,
                                                            Partner? partner = null, string? absenderGln = null,
-                                                           int hoechstens = 200_000)
+                                                           int hoechstens = Ablaufrekorder.StandardHoechstens)
     {
         var definition = new DslInterpreter().Interpret(definitionstext);
         if (definition.Diagnostics.Count > 0)

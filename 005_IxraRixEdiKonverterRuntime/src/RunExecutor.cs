@@ -53,10 +53,10 @@ public class RunExecutor
     /// </summary>
     public Func<string, string?>? Wegwert { get; set; }
 
-    /// <summary>Warnungen issued with MESSAGE WARNING.</summary>
+    /// <summary>Warnungen issued with WARNING.</summary>
     public List<string> Warnungen { get; } = [];
 
-    /// <summary>Fehlermeldungen issued with MESSAGE ERROR.</summary>
+    /// <summary>Fehlermeldungen issued with ERROR.</summary>
     public List<string> Anwenderfehler { get; } = [];
 
     /// <summary>Trefferzahlen jeder IF-Anweisung im Ablauf (wahr, falsch).</summary>
@@ -221,7 +221,7 @@ public class RunExecutor
         // The row captures the current field variables in definition order; the WHILE loop writes
         // them back by the same index.
         zeilen.Add(definition.Fields.Select(feld => GetVar(feld.Name)).ToArray());
-        // Unless NOINIT is given, the fields are reset afterwards, so the next row starts from the
+        // Unless NO-INIT is given, the fields are reset afterwards, so the next row starts from the
         // initial values.
         if (!einfuegen.NoInit)
         {
@@ -240,20 +240,20 @@ public class RunExecutor
             Rekorder?.Anweisung(solange, Texte.L_KeineZeilen);
         }
 
-        for (var eins = 0; eins < anzahl; eins++)
+        for (var zeile = 0; zeile < anzahl; zeile++)
         {
-            Rekorder?.Anweisung(solange, $"Zeile {eins + 1} von {anzahl}");
+            Rekorder?.Anweisung(solange, $"Zeile {zeile + 1} von {anzahl}");
             for (var spalte = 0; spalte < definition.Fields.Count; spalte++)
             {
                 // Null cells become "" so that the field variable exists and HasVar stays true.
-                SetVar(definition.Fields[spalte].Name, zeilen[eins][spalte] ?? "");
+                SetVar(definition.Fields[spalte].Name, zeilen[zeile][spalte] ?? "");
             }
 
             ExecuteNodes(solange.Body);
         }
     }
 
-    /// <summary>Besorgt für SQLSELECT die Zeilen; der Aufrufer öffnet die Datenbank.</summary>
+    /// <summary>Besorgt für SQL-LINK die Zeilen; der Aufrufer öffnet die Datenbank.</summary>
     public ISqlLeser? SqlLeser { get; set; }
 
     private void VerknuepfeSql(SqlLinkNode abfrage)
@@ -630,11 +630,11 @@ public class RunExecutor
         return GetField.Match(ausdruck) is { Success: true } treffer ? Quellfeld(treffer) : Resolve(ausdruck);
     }
 
-    private string Quellfeld(System.Text.RegularExpressions.Match getWert)
+    private string Quellfeld(System.Text.RegularExpressions.Match treffer)
     {
-        var no = int.Parse(getWert.Groups["no"].Value, CultureInfo.InvariantCulture);
-        return getWert.Groups["gruppe"].Success
-            ? GruppenFeld?.Invoke(int.Parse(getWert.Groups["gruppe"].Value, CultureInfo.InvariantCulture), no) ?? ""
+        var no = int.Parse(treffer.Groups["no"].Value, CultureInfo.InvariantCulture);
+        return treffer.Groups["gruppe"].Success
+            ? GruppenFeld?.Invoke(int.Parse(treffer.Groups["gruppe"].Value, CultureInfo.InvariantCulture), no) ?? ""
             : _getField(no);
     }
 

@@ -12,7 +12,7 @@ public enum Schrittart
   Erhoehen,
   Schleife,
   Einfuegen,              // INSERT
-  Zielwechsel,            // TARGET
-  Meldung,                // PRINT, ERROR, EXIT
+  Zielwechsel,            // CHANGE TARGET-FILE
+  Meldung,                // WARNING, ERROR
   Sonstiges
 }

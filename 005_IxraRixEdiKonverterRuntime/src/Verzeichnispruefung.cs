@@ -43,8 +43,7 @@ public static class Verzeichnispruefung
             // A directory passed in wins, then the one the first UNH names, then 01B.
             var vorgabe = verzeichnis.Length > 0 ? verzeichnis : AusDemUnh(dokument) ?? "01B";
             var edifactVerzeichnis = Verzeichnisse.Fuer(vorgabe);
-            var builder = new MessageStructureBuilder(edifactVerzeichnis);
-            var nachrichten = builder.BuildAll(dokument);
+            var nachrichten = new MessageStructureBuilder(edifactVerzeichnis).BuildAll(dokument);
             // A text without any message is itself reported.
             if (nachrichten.Count == 0) Melde(string.Format(Texte.V_KeinUnh, seite), definition.Global.Validate, fehler, warnung);
             foreach (var nachricht in nachrichten)

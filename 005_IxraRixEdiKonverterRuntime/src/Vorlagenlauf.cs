@@ -175,7 +175,7 @@ public sealed class Vorlagenlauf
 
         // Besteht der Inhalt nur aus Text, wird er getrimmt; reiner Leerraum
         // zwischen Unterknoten fällt weg.
-        var bleibt = element.Inhalt.All(i => i is Vorlagentext);
+        var nurText = element.Inhalt.All(i => i is Vorlagentext);
 
         foreach (var inhalt in element.Inhalt)
         {
@@ -205,7 +205,7 @@ public sealed class Vorlagenlauf
 
                 case Vorlagentext text:
                 {
-                    var wert = bleibt ? Fuelle(text, kontext).Trim() : Fuelle(text, kontext);
+                    var wert = nurText ? Fuelle(text, kontext).Trim() : Fuelle(text, kontext);
                     if (wert.Length > 0) ergebnis.Add(new XText(wert));
                     break;
                 }
@@ -299,21 +299,21 @@ public sealed class Vorlagenlauf
     {
         // A fresh executor for each check keeps variables from an earlier check from leaking in.
         // Conditions see raw values, while placeholders get the formatted ones.
-        var @ausfuehren = new RunExecutor(_ => "", _global, null) { QuellDezimalzeichen = _quellDezimalzeichen };
+        var executor = new RunExecutor(_ => "", _global, null) { QuellDezimalzeichen = _quellDezimalzeichen };
 
         // Single fields are set first, so a record field with the same name replaces them.
         foreach (var (name, roh) in _einzelRoh)
         {
-            @ausfuehren.SetVar(name, roh);
+            executor.SetVar(name, roh);
         }
 
         foreach (var eintrag in kontext.Reverse())
             foreach (var (name, roh) in eintrag.Roh)
             {
-                @ausfuehren.SetVar(name, roh);
+                executor.SetVar(name, roh);
             }
 
-        return @ausfuehren.Pruefe(bedingung);
+        return executor.Pruefe(bedingung);
     }
 
     /// <summary>

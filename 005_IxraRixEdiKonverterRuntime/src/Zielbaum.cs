@@ -83,10 +83,10 @@ public sealed class Zielbaum
             // Only the step right before a final '#text' or '@name' may turn an existing value
             // into an element. So "betrag" = "5" followed by "betrag.@w" keeps 5 as '#text'.
             var letzterWertKnoten = i == schritte.Count - 2 && IstTextOderAttribut(schritte[^1]);
-            if (Letztes(knoten, schritte[i]) is { } niedriger)
-                knoten = niedriger;
-            else if (letzterWertKnoten && AlsElement(knoten, schritte[i]) is { } wandelnd)
-                knoten = wandelnd;
+            if (Letztes(knoten, schritte[i]) is { } vorhanden)
+                knoten = vorhanden;
+            else if (letzterWertKnoten && AlsElement(knoten, schritte[i]) is { } umgewandelt)
+                knoten = umgewandelt;
             else
                 knoten = Neu(knoten, schritte[i]);
         }
@@ -99,10 +99,10 @@ public sealed class Zielbaum
         if (!IstTextOderAttribut(name)
             && knoten.Kinder.FindIndex(k => k.Name.Equals(name, System.StringComparison.OrdinalIgnoreCase)
                 && k.Knoten.IstWert) < 0
-            && Letztes(knoten, name) is { } erste
-            && erste.Kinder.All(k => IstTextOderAttribut(k.Name)))
+            && Letztes(knoten, name) is { } letztes
+            && letztes.Kinder.All(k => IstTextOderAttribut(k.Name)))
         {
-            knoten = erste;
+            knoten = letztes;
             name = "#text";
         }
 
@@ -160,13 +160,13 @@ public sealed class Zielbaum
 
     private string AlsJson()
     {
-        using var tatenlos = new System.IO.MemoryStream();
+        using var puffer = new System.IO.MemoryStream();
         // Relaxed escaping leaves non-ASCII text such as umlauts unescaped.
-        using (var schreiber = new Utf8JsonWriter(tatenlos,
+        using (var schreiber = new Utf8JsonWriter(puffer,
             new JsonWriterOptions { Indented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
             SchreibeObjekt(schreiber, _wurzel);
         // The writer is disposed above, so its buffer is flushed before the stream is read.
-        return System.Text.Encoding.UTF8.GetString(tatenlos.ToArray());
+        return System.Text.Encoding.UTF8.GetString(puffer.ToArray());
     }
 
     /// <summary>
