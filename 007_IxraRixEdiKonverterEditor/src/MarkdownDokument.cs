@@ -204,12 +204,12 @@ public static class MarkdownDokument
             {
                 // Rows with fewer cells are padded with empty cells up to the widest row.
                 var inhalt = s < zellen.Length ? zellen[s] : "";
-                var zelle = Absatz(inhalt, 12.5, kopf ? FontWeights.SemiBold : FontWeights.Normal, Text, new Thickness(0));
-                zelle.LineHeight = 17;
+                var absatz = Absatz(inhalt, 12.5, kopf ? FontWeights.SemiBold : FontWeights.Normal, Text, new Thickness(0));
+                absatz.LineHeight = 17;
                 // Cells draw only a bottom rule, thicker under header rows.
-                var zelle2 = new TableCell(zelle) { Padding = new Thickness(6, 4, 10, 4), BorderThickness = new Thickness(0, 0, 0, kopf ? 1.5 : 1) };
-                zelle2.SetResourceReference(TableCell.BorderBrushProperty, Linie);
-                zeile.Cells.Add(zelle2);
+                var zelle = new TableCell(absatz) { Padding = new Thickness(6, 4, 10, 4), BorderThickness = new Thickness(0, 0, 0, kopf ? 1.5 : 1) };
+                zelle.SetResourceReference(TableCell.BorderBrushProperty, Linie);
+                zeile.Cells.Add(zelle);
             }
             gruppe.Rows.Add(zeile);
         }

@@ -42,13 +42,13 @@ public partial class RegressionFenster : Window
                 // is checked against an empty definition.
                 var definitionen = speicher.AlleKonverter()
                     .ToDictionary(k => k.Name, k => k.Definition, StringComparer.OrdinalIgnoreCase);
-                var e = speicher.Regressionstests(null)
+                var ergebnisse = speicher.Regressionstests(null)
                     .Select(t => Regressionspruefung.Pruefe(t, definitionen.GetValueOrDefault(t.KonverterName, "")))
                     .ToList();
-                var mitTests = e.Select(r => r.Test.KonverterName).ToHashSet(StringComparer.OrdinalIgnoreCase);
+                var mitTests = ergebnisse.Select(r => r.Test.KonverterName).ToHashSet(StringComparer.OrdinalIgnoreCase);
                 // Counts converters that have no saved test. Tests for unknown converter names do
                 // not lower this count.
-                return (e, ohneTests: definitionen.Keys.Count(k => !mitTests.Contains(k)));
+                return (ergebnisse, ohneTests: definitionen.Keys.Count(k => !mitTests.Contains(k)));
             });
 
             // False sorts before true, so failed and not-checkable tests come first.
@@ -56,7 +56,7 @@ public partial class RegressionFenster : Window
                 .OrderBy(r => r.Bestanden).ThenBy(r => r.Test.KonverterName, StringComparer.OrdinalIgnoreCase)
                 .Select(r =>
                 {
-                    var art = r.Test.KonverterName;
+                    var konverter = r.Test.KonverterName;
                     var name = r.Test.Name;
                     // A not-checkable test shows "!" but is still coloured red, because the colour
                     // depends only on Bestanden.
@@ -64,7 +64,7 @@ public partial class RegressionFenster : Window
                     var hinweis = r.Bestanden ? Texte.Regression_Bestanden
                         : r.Ausgang == Testausgang.Befunde ? r.Grund ?? ""
                         : $"{r.Abweichung}";
-                    return new Pruefzeile(art, name, status, hinweis, r.Bestanden ? gruen : rot);
+                    return new Pruefzeile(konverter, name, status, hinweis, r.Bestanden ? gruen : rot);
                 })
                 .ToList();
 

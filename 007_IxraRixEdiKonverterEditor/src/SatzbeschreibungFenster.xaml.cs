@@ -26,7 +26,7 @@ public partial class SatzbeschreibungFenster : Window
     /// Falls back to "01B" when no edition is selected, so callers always get an edition.
     /// </summary>
     public string GewaehlteAusgabe =>
-        (Verzeichnis.SelectedItem as Verzeichnisausgabe)?.Ausgabe ?? "01B";
+        (Verzeichnis.SelectedItem as Verzeichnisausgabe)?.Ausgabe ?? Verzeichnisse.Vorgabe;
 
     /// <summary>Der erzeugte Block; nur gültig, wenn der Dialog mit «Übernehmen» geschlossen wurde.</summary>
     public string Definition { get; private set; } = "";
@@ -40,7 +40,7 @@ public partial class SatzbeschreibungFenster : Window
         Verzeichnis.ItemsSource = Verzeichnisse.Verfuegbar;
         // Prefers 01B, then the first listed edition. Setting the selection raises
         // Verzeichnis_SelectionChanged, which starts the load.
-        Verzeichnis.SelectedItem = Verzeichnisse.Verfuegbar.FirstOrDefault(v => v.Ausgabe == "01B")
+        Verzeichnis.SelectedItem = Verzeichnisse.Verfuegbar.FirstOrDefault(v => v.Ausgabe == Verzeichnisse.Vorgabe)
             ?? Verzeichnisse.Verfuegbar.FirstOrDefault();
         // An empty list selects nothing and raises no event, so the error hint has to be shown
         // here.

@@ -131,10 +131,10 @@ internal sealed class Haltepunktrand : AbstractMargin
 
 	protected override void OnRender(DrawingContext drawingContext)
 	{
-		var radial = new Rect(RenderSize);
+		var flaeche = new Rect(RenderSize);
 		// The transparent fill makes the whole margin hit-testable. Without it, clicks beside the
 		// drawn points would not reach this control.
-		drawingContext.DrawRectangle(Brushes.Transparent, null, radial);
+		drawingContext.DrawRectangle(Brushes.Transparent, null, flaeche);
 
 		if (TextView is not { VisualLinesValid: true } ansicht)
 			return;

@@ -438,9 +438,8 @@ public partial class KonfigurationSeite : Page
         {
             // The conversion runs off the UI thread, and the licence file is checked anew for
             // every run.
-            var konsole = await Task.Run(() =>
+            ergebnis = await Task.Run(() =>
                 new Konverteraufruf(_speicher, null, "Editor", App.Basisordner) { Lizenz = Lizenz.Pruefe(App.Lizenzdatei) }.Fuehre(id));
-            ergebnis = konsole;
         }
         finally
         {

@@ -781,16 +781,16 @@ public partial class KonverterSeite : Page
             return Mustererzeugung.GetValue(zeile, spalte, _beispiel.Feldtrenner);
 
         // Ein nicht ladbares Verzeichnis schadet dem Vorschlag nicht, es gibt nur keine Benennungen.
-        EdifactDirectory? einsender = null, nachricht = null;
+        EdifactDirectory? verzeichnis = null, dienst = null;
         try
         {
             // If a directory fails to load, the suggestion is made without element names.
-            einsender = Verzeichnisse.Fuer(GeltendeAusgabe(Testdatei().ausgabe));
-            nachricht = Verzeichnisse.Dienst;
+            verzeichnis = Verzeichnisse.Fuer(GeltendeAusgabe(Testdatei().ausgabe));
+            dienst = Verzeichnisse.Dienst;
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or InvalidOperationException or FormatException) { }
 
-        return Mustererzeugung.Erzeuge(zeile, spalte, _beispiel.Gruppentrenner[0], _beispiel.Feldtrenner[0], _beispiel.Freigabe, einsender, nachricht, MitNachsatz.IsChecked == true);
+        return Mustererzeugung.Erzeuge(zeile, spalte, _beispiel.Gruppentrenner[0], _beispiel.Feldtrenner[0], _beispiel.Freigabe, verzeichnis, dienst, MitNachsatz.IsChecked == true);
     }
 
     /// <summary>Zeigt das Muster zur Cursorstelle und die Werte, die es in der Datei trifft.</summary>
@@ -825,7 +825,7 @@ public partial class KonverterSeite : Page
         MainWindow.Hinweis(Texte.K_MusterEingefuegt, string.Format(Texte.K_MusterEingefuegtText, vorschlag.Muster, vorschlag.Wert), InfoBarSeverity.Success);
     }
 
-    /// <summary>Hält der Zeiger einen Musterzugriff oder ein EDIFACT-Segment an, erklärt ein Schwebezettel die Stelle.</summary>
+    /// <summary>Hält der Zeiger einen Musterzugriff oder ein EDIFACT-Segment an, erklärt ein Tooltip die Stelle.</summary>
     private void Editor_MouseHover(object sender, System.Windows.Input.MouseEventArgs e)
     {
         // Null when the pointer is not over text.
@@ -840,7 +840,7 @@ public partial class KonverterSeite : Page
         e.Handled = true;
     }
 
-    /// <summary>Der Zettel mit dem Lesehinweis hervorgehoben, der Rest schlicht.</summary>
+    /// <summary>Der Tooltip mit dem Lesehinweis hervorgehoben, der Rest schlicht.</summary>
     private static TextBlock ErklaerungsText(string erklaerung)
     {
         var text = new TextBlock
@@ -883,11 +883,11 @@ public partial class KonverterSeite : Page
         if (muster == null && segment == null) return null;
 
         var (eingabe, ausgabe) = Testdatei();
-        EdifactDirectory? einsender = null, nachricht = null;
+        EdifactDirectory? verzeichnis = null, dienst = null;
         try
         {
-            einsender = Verzeichnisse.Fuer(GeltendeAusgabe(ausgabe));
-            nachricht = Verzeichnisse.Dienst;
+            verzeichnis = Verzeichnisse.Fuer(GeltendeAusgabe(ausgabe));
+            dienst = Verzeichnisse.Dienst;
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or InvalidOperationException or FormatException)
         {
@@ -898,7 +898,7 @@ public partial class KonverterSeite : Page
         var text = new StringBuilder();
         if (muster != null)
         {
-            text.Append(Musterbeschreibung.Erklaere(muster.Value, einsender, nachricht));
+            text.Append(Musterbeschreibung.Erklaere(muster.Value, verzeichnis, dienst));
             if (eingabe != null)
             {
                 var werte = Probelauf.Musterwerte(Editor.Text, eingabe, muster.Value, 3);
@@ -909,13 +909,13 @@ public partial class KonverterSeite : Page
         }
         else
         {
-            var segmenterklaerung = Musterbeschreibung.Segment(segment!.Groups["tag"].Value, einsender, nachricht);
+            var segmenterklaerung = Musterbeschreibung.Segment(segment!.Groups["tag"].Value, verzeichnis, dienst);
             // A tag that the directories do not know gives no tooltip.
             if (segmenterklaerung == null) return null;
             text.Append(segmenterklaerung);
         }
         text.AppendLine().AppendLine()
-            .Append(string.Format(Texte.K_VerzeichnisFuss, einsender.Release, Ersatzhinweis(GeltendeAusgabe(ausgabe)!)));
+            .Append(string.Format(Texte.K_VerzeichnisFuss, verzeichnis.Release, Ersatzhinweis(GeltendeAusgabe(ausgabe)!)));
         return text.ToString();
     }
 
@@ -930,7 +930,7 @@ public partial class KonverterSeite : Page
     {
         var pfad = TestEingabe.Text;
         // Without a file the default release "01B" applies.
-        if (!File.Exists(pfad)) return (null, "01B");
+        if (!File.Exists(pfad)) return (null, Verzeichnisse.Vorgabe);
 
         // Der Inhalt wird erst neu gelesen, wenn sich Pfad oder Änderungszeit ändern.
         try
@@ -944,10 +944,10 @@ public partial class KonverterSeite : Page
                 _testdateiStand = stand;
             }
         }
-        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { return (null, "01B"); }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { return (null, Verzeichnisse.Vorgabe); }
 
         var nachricht = Nachrichtenversion.Match(_testdateiInhalt);
-        return (_testdateiInhalt, nachricht.Success ? nachricht.Groups["ausgabe"].Value : "01B");
+        return (_testdateiInhalt, nachricht.Success ? nachricht.Groups["ausgabe"].Value : Verzeichnisse.Vorgabe);
     }
 
     private void GeheZuZeile(int zeile)
@@ -1201,7 +1201,7 @@ public partial class KonverterSeite : Page
             return false;
         }
 
-        var (ergebnis, ablauf) = Probelauf.FuehreMitAblauf(Editor.Text, eingabe, TestPartner.SelectedItem as Partner, TestAbsenderGln.Text, 200000);
+        var (ergebnis, ablauf) = Probelauf.FuehreMitAblauf(Editor.Text, eingabe, TestPartner.SelectedItem as Partner, TestAbsenderGln.Text, Ablaufrekorder.StandardHoechstens);
         if (ergebnis.Befunde.Count > 0 || ablauf == null)
         {
             ZeigeBefunde(ergebnis.Befunde);
