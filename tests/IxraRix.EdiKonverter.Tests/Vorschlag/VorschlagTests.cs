@@ -150,4 +150,18 @@ public class VorschlagTests
         Assert.Empty(new DslInterpreter().Interpret(vorschlag.Definition).Diagnostics);
         Assert.Contains("K: Telefonnummer", vorschlag.Offen);
     }
+
+    [Fact]
+    public void Textsatz_unter_der_Position_wird_Positionstext()
+    {
+        // "Hinweis" ist unbekannt und wird im Textsatz unter P zum Text der ersten Position.
+        var vorlage = Standardvorlage.Orders.Replace("Einheit;\n", "Einheit;\nPT;Hinweis;\n");
+        var vorschlag = InhouseNachEdifact.Erzeuge(Nachrichtenart.Fuer("ORDERS")!, vorlage);
+        var eingabe = Bestellung.Replace("12;PCE\n", "12;PCE\nPT;Kühl lagern\n").ReplaceLineEndings("\r\n") + "\r\n";
+
+        var ergebnis = Probelauf.Fuehre(vorschlag.Definition, eingabe, new Partner { Gln = "4000001000005" }, "4000002000002", Stichtag);
+        Assert.True(ergebnis.Erfolgreich, ergebnis.Fehler);
+        Assert.Contains("QTY+21:12:PCE'FTX+LIN+++Kühl lagern'LIN+2", ergebnis.Ausgabe);
+        Assert.Single(ergebnis.Ausgabe!.Split('\'').Where(s => s.StartsWith("FTX")));
+    }
 }
